@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>Destroys the gameObject when contacting the killVolume with a specific tag.</summary>
+public class KillVolume : MonoBehaviour
+{
+    public string tag;
+    
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag(tag))
+        {
+            // Only the object named "Boulder" is a child of its root, so its parent is destroyed
+            // to remove the whole boulder.
+            if (other.name == "Boulder")
+            {
+                Destroy(other.transform.parent.gameObject);
+            }
+            else
+            {
+                Destroy(other.gameObject);   
+            }
+        }
+    }
+}
