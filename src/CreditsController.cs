@@ -78,10 +78,10 @@ public class CreditsController : OptionSelector
         pages[page].SetActive(false);
         page++;
         pages[page].SetActive(true);
-        // The next button is hidden on the last page, so the selection is moved to back.
+        // The next button is hidden on the last page, so the selection is moved to back first.
         if (page == pages.Count - 1) {
-            nextText.transform.parent.gameObject.SetActive(false);
             ChangeSelected(1);
+            nextText.transform.parent.gameObject.SetActive(false);
         }
     }
 

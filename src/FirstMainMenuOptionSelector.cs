@@ -7,20 +7,9 @@ public class FirstMainMenuOptionSelector : OptionSelector
 {
     public SecondMainMenuOptionSelector secondOptionSelector;
     public GameObject settingsPanel;
-    private int enabledFrame;
-
-    void OnEnable()
-    {
-        enabledFrame = Time.frameCount;
-    }
 
     protected override void Select()
     {
-        // A stage that handed input back this frame did so on this same press.
-        if (Time.frameCount == enabledFrame)
-        {
-            return;
-        }
         base.Select();
         if (currentSelectedIndex == 2)
         {

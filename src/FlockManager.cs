@@ -94,7 +94,7 @@ public class FlockManager : MonoBehaviour {
     }
 
     private void Update() {
-        if (sheepPairDistances == null) sheepPairDistances = new Dictionary<int, float>(maxID);
+        if (sheepPairDistances == null) sheepPairDistances = new Dictionary<int, float>(maxID + 1);
 
         // Update flocking neighbours
         for (int i=0; i<attractors.Count; i++) {

@@ -27,10 +27,7 @@ public class GameManager : MonoBehaviour {
     }
 
     void Start() {
-        GameObject pm = GameObject.Find("PlayerManager");
-        if (pm != null) {
-            playerManager = pm.GetComponent<PlayerManager>();
-        }
+        playerManager = GameObject.Find("PlayerManager").GetComponent<PlayerManager>();
         rewiredPlayers = new Player[4];
         for (int i = 0; i < rewiredPlayers.Length; i++) {
             rewiredPlayers[i] = ReInput.players.GetPlayer(i);
@@ -71,7 +68,7 @@ public class GameManager : MonoBehaviour {
             return true;
         }
         // Football scores only rise, so only the time can end it.
-        if (gameMode == GameMode.FOOTBALL || playerManager == null) {
+        if (gameMode == GameMode.FOOTBALL) {
             return false;
         }
         foreach (AssemblyCSharp.Team team in playerManager.GetTeams()) {

@@ -21,6 +21,7 @@ public class JoystickDependentImage : MonoBehaviour
 
     private JoystickManager _joystickManager;
     private JoystickManager.JoystickType? _currentType;
+    private string _currentCategory;
     private bool isHackyOverriden = false;
 
     private void Start()
@@ -31,13 +32,16 @@ public class JoystickDependentImage : MonoBehaviour
     // Update is called once per frame
     public void Update()
     {
-        // Sprites are swapped only when the reported controller type changes, not every frame.
+        // Sprites are swapped only when the reported controller type or the player's map category
+        // changes, not every frame.
         JoystickManager.JoystickType type = _joystickManager.getJoystickTypeByPlayer(playerNum);
+        string category = _joystickManager.playerCategories[playerNum - 1];
 
-        if (type != _currentType)
+        if (type != _currentType || category != _currentCategory)
         {
             updateJoystickType(type);
             _currentType = type;
+            _currentCategory = category;
         }
 
         // The four-controller override is applied once and the flag stops it reapplying; both

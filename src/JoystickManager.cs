@@ -198,7 +198,7 @@ public class JoystickManager : MonoBehaviour {
             return;
         }
 
-        if (args.controllerType == ControllerType.Joystick && idx < 3)
+        if (args.controllerType == ControllerType.Joystick && idx < 2)
         {
             int i = 0;
 
@@ -224,6 +224,8 @@ public class JoystickManager : MonoBehaviour {
             if (playerJoys[0] == JoystickType.KEYBOARD && playerJoys[2] == JoystickType.KEYBOARD) {
                 playerJoys[2] = JoystickType.DISABLED;
                 playerJoys[3] = JoystickType.DISABLED;
+                _players[2].controllers.maps.RemoveMap(ControllerType.Keyboard, 0, "Player One", "Default");
+                _players[3].controllers.maps.RemoveMap(ControllerType.Keyboard, 0, "Player Two", "Default");
                 Cursor.visible = true;
             }
         }

@@ -51,10 +51,11 @@ public class PathFollower : MonoBehaviour
                 current = path[index];
                 next = path[index + 1];
                 journeyLength = Vector3.Distance(current.transform.position, next.transform.position);
+                // The new leg starts at its beginning.
+                fracJourney = 0;
             }
         }
-        // fracJourney may be a little above 1 on the frame the segment changes, so the lerp
-        // overshoots slightly for that one frame.
+        // Lerp clamps, so on the last frame the follower stops on the last point.
         transform.position = Vector3.Lerp(current.transform.position, next.transform.position, fracJourney);
     }
 }

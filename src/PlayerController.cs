@@ -24,17 +24,13 @@ public class PlayerController : MonoBehaviour {
 
     void Start() {
         rewiredPlayer = ReInput.players.GetPlayer(player - 1);
-        GameObject gm = GameObject.Find("GameManager");
-        if (gm != null) {
-            gameManager = gm.GetComponent<GameManager>();
-        }
+        gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
     }
 
     void Update() {
         stunSeconds = Mathf.Max(stunSeconds - Time.deltaTime, 0);
         updateDir = new Vector3(0, 0, 0);
-        bool playing = gameManager == null || gameManager.GetGameState() == GameManager.State.PLAYING;
-        if (playing && !IsStunned()) {
+        if (gameManager.GetGameState() == GameManager.State.PLAYING && !IsStunned()) {
             Vector3 dir = new Vector3(rewiredPlayer.GetAxis("Move Horizontal"), 0, rewiredPlayer.GetAxis("Move Vertical"));
             // Diagonals are no faster than straight moves.
             if (dir.magnitude > 1) {

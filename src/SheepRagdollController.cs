@@ -29,13 +29,14 @@ public class SheepRagdollController : MonoBehaviour
 
     public void StartDestroy()
     {
+        // Entering restarts the wait, so a ragdoll always gets a full 8 seconds each time it
+        // enters again.
+        currentWaitTime = 0;
         shouldDestroy = true;
     }
 
     public void StopDestroy()
     {
-        // Leaving the volume resets the timer, so a ragdoll always gets a full 8 seconds each time
-        // it enters again.
         currentWaitTime = 0;
         shouldDestroy = false;
     }

@@ -155,18 +155,6 @@ public class graphicsOptionSelector : OptionSelector
         if (currentSelectedIndex == 0)
         {
 
-            // Wraps around both ends, e.g. with 5 resolutions, stepping right from index 4 goes to
-            // 0 and left from 0 goes to 4.
-            currentResolutionIndex += change;
-            if (currentResolutionIndex == resolutions.Length)
-            {
-                currentResolutionIndex = 0;
-            }
-            else if (currentResolutionIndex < 0)
-            {
-                currentResolutionIndex = resolutions.Length - 1;
-            }
-
             Transform arrow;
             if (change == 1)
             {
@@ -179,11 +167,23 @@ public class graphicsOptionSelector : OptionSelector
 
             }
 
-            // If the arrow is still bouncing, the call returns before updating previousDirection
-            // and the delay, but the index has already moved.
+            // If the arrow is still bouncing, the call returns before the index, previousDirection
+            // and the delay change.
             if (DOTween.IsTweening(arrow))
             {
                 return;
+            }
+
+            // Wraps around both ends, e.g. with 5 resolutions, stepping right from index 4 goes to
+            // 0 and left from 0 goes to 4.
+            currentResolutionIndex += change;
+            if (currentResolutionIndex == resolutions.Length)
+            {
+                currentResolutionIndex = 0;
+            }
+            else if (currentResolutionIndex < 0)
+            {
+                currentResolutionIndex = resolutions.Length - 1;
             }
             AudioManager.PlaySelectSound(change);
             arrow.DOScale(0.65f, 0.075f).SetLoops(2, LoopType.Yoyo);

@@ -10,4 +10,13 @@ public abstract class EngineTest
     {
         Host.Reset();
     }
+
+    // Holds the key down for the given frames, then lets it go for one.
+    protected static void Press(KeyCode key, int frames = 1)
+    {
+        Host.SetKey(key, true);
+        for (int i = 0; i < frames; i++) Host.Step();
+        Host.SetKey(key, false);
+        Host.Step();
+    }
 }

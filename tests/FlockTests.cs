@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FMODUnity;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,8 @@ public class FlockTests : EngineTest
             Assert.True((i % 2 == 0 ? -1 : 1) * S(i).transform.position.x > 1);
         }
         Assert.All(pm.GetTeams(), t => Assert.Equal(3, t.scoreController.GetScore()));
-        Assert.Equal(4, f.getNearestNeighbors(0).Count);
+        var nearest = f.flock.Values.Skip(1).Select(s => Vector3.Distance(f.flock[0].transform.position, s.transform.position)).OrderBy(d => d).Take(4);
+        Assert.Equal(nearest, f.getNearestNeighbors(0).ConvertAll(n => n.First));
         var sheep = S(0);
         sheep.transform.position = new Vector3(-17, 0, -20);
         Host.Run(2.9f);
@@ -87,7 +89,7 @@ public class FlockTests : EngineTest
         f.transform.GetChild(0).position = new Vector3(20, 0, 0);
         Host.Step();
         Assert.Empty(f.flock);
-        Assert.Contains("Critical error", Debug.log[0]);
+        Assert.Contains("Critical error", Assert.Single(Debug.log));
     }
 
     [Fact]

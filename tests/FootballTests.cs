@@ -12,9 +12,8 @@ public class FootballTests : EngineTest
 
     static GameObject Kid(Transform parent, string name, float x = 0, float y = 0)
     {
-        var go = new GameObject(name);
+        var go = Scenes.Child(parent, name);
         go.transform.position = parent.position + new Vector3(x, y, 0);
-        go.transform.parent = parent;
         return go;
     }
 

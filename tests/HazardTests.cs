@@ -41,6 +41,16 @@ public class HazardTests : EngineTest
         return spawner;
     }
 
+    // A round with a dog and no sheep, which its score does not end.
+    static GameManager Round(Mode mode, float countdown = 3)
+    {
+        var gm = Scenes.Game(mode);
+        gm.countdownSeconds = countdown;
+        gm.GAME_END_SCORE = -1;
+        Scenes.Players(1);
+        return gm;
+    }
+
     // The oldest live object of that name, renamed so the next call finds a newer one.
     static Transform TakeNext(string name)
     {
@@ -52,7 +62,7 @@ public class HazardTests : EngineTest
     [Fact]
     public void FuzzyWaitsCountWhilePlayingDebugKeysForce()
     {
-        Scenes.Game(Mode.ENDLESS);
+        Round(Mode.ENDLESS);
         var anvil = DropPrefab<AnvilController>("Anvil");
         var anvils = FuzzySpawner<FuzzyRepeatSpawner>(2, anvil);
         Host.Run(4.9f);
@@ -115,7 +125,7 @@ public class HazardTests : EngineTest
     [Fact]
     public void BombsFlyInBouldersAvoidOpposingLanes()
     {
-        Scenes.Game(Mode.ENDLESS).countdownSeconds = 0;
+        Round(Mode.ENDLESS, 0);
         FuzzySpawner<FuzzyRepeatBombSpawner>(0, Prefab("Bomb", typeof(Rigidbody), typeof(Bomb)).transform);
         FuzzySpawner<FuzzyRepeatBoulderSpawner>(0, BoulderPrefab().transform);
         var centre = new Vector3(0, 1.5f, 55.6f);
@@ -158,7 +168,7 @@ public class HazardTests : EngineTest
     [Fact]
     public void PaceManagersSwitchAndTightenByWave()
     {
-        Scenes.Game(Mode.ENDLESS).countdownSeconds = 1e6f;
+        Round(Mode.ENDLESS, 1e6f);
         var endless = new GameObject("E").AddComponent<EndlessPaceManager>();
         var timeTrial = new GameObject("T").AddComponent<TimeTrialPaceManager>();
         endless.anvilSpawner = FuzzySpawner<FuzzyRepeatSpawner>(3);
@@ -185,10 +195,11 @@ public class HazardTests : EngineTest
     public void ADropMarksItsSpotStunsADogOrDropsLoot()
     {
         var cam = Scenes.Camera().transform;
-        var dog = Object.Instantiate(Scenes.Dog());
+        Round(Mode.TIME_TRIAL);
         var onDog = Object.Instantiate(Crate(), new Vector3(2, 60, 3), Quaternion.identity);
         var onGround = Object.Instantiate(onDog, new Vector3(-4, 60, 0), Quaternion.identity);
         Host.Run(1);
+        var dog = GameObject.Find("Doggo(Clone)");
         var mark = onDog.target.transform;
         Assert.Equal(new Vector3(2, 0.1f, 3), mark.position);
         Assert.Equal(1.15f, mark.localScale.x, 3);

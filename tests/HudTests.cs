@@ -20,18 +20,11 @@ public class HudTests : EngineTest
         return gm;
     }
 
-    static GameObject Child(Component parent, string name, params Type[] comps)
-    {
-        var c = new GameObject(name, comps);
-        c.transform.parent = parent.transform;
-        return c;
-    }
-
     static T Hud<T>(params S[] states) where T : UIController
     {
         var ui = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
         ui.renderStates = states;
-        Child(ui, "Text", typeof(TextMeshProUGUI));
+        Scenes.Child(ui.transform, "Text", typeof(TextMeshProUGUI));
         return ui;
     }
 
@@ -40,14 +33,6 @@ public class HudTests : EngineTest
     static bool Shown(Component ui) => ui.transform.GetChild(0).gameObject.activeSelf;
     static ScoreController Score() => GameObject.Find("PlayerManager").GetComponent<PlayerManager>().GetTeams()[0].scoreController;
 
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step();
-        Host.SetKey(key, false);
-        Host.Step();
-    }
-
     static T Menu<T>(S state, params string[] names) where T : OptionSelector
     {
         var ui = new GameObject("Menu", typeof(RectTransform)).AddComponent<UIController>();
@@ -55,9 +40,9 @@ public class HudTests : EngineTest
         var menu = ui.gameObject.AddComponent<T>();
         menu.options = Array.ConvertAll(names, n =>
         {
-            var o = Child(ui, n, typeof(RectTransform), typeof(Image));
+            var o = Scenes.Child(ui.transform, n, typeof(RectTransform), typeof(Image));
             o.GetComponent<Image>().sprite = new Sprite { name = "shroomie" };
-            Child(o.transform, "Label", typeof(RectTransform), typeof(TextMeshProUGUI));
+            Scenes.Child(o.transform, "Label", typeof(RectTransform), typeof(TextMeshProUGUI));
             return o;
         });
         return menu;
@@ -70,7 +55,7 @@ public class HudTests : EngineTest
         var score = Hud<TimeTrialScoreUIController>(S.PLAYING);
         var time = Hud<CountdownTimeUIController>(S.PLAYING);
         var left = Hud<RemainingSheepSliderUIController>(S.PLAYING);
-        var slider = Child(left, "Slider", typeof(Slider)).GetComponent<Slider>();
+        var slider = Scenes.Child(left.transform, "Slider", typeof(Slider)).GetComponent<Slider>();
         Host.Run(1);
         Assert.False(Shown(score) || Shown(time) || Shown(left));
         Host.Run(3.5f);

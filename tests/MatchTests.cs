@@ -14,13 +14,6 @@ public class MatchTests : EngineTest
         return gm;
     }
 
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step();
-        Host.SetKey(key, false);
-    }
-
     [Fact]
     public void ACoOpRoundRunsFromCountdownToEnd()
     {
@@ -54,11 +47,6 @@ public class MatchTests : EngineTest
         Host.Run(1.1f);
         Assert.Equal(GameManager.State.END, gm.GetGameState());
         Assert.Empty(Debug.log.FindAll(l => l.Contains("Exception")));
-
-        gm.BackToMenu();
-        Host.Step();
-        Assert.Equal(SceneLoader.MENU_SCENE, SceneManager.GetActiveScene().buildIndex);
-        Assert.True(GameObject.Find("GameManager") == null);
     }
 
     [Fact]

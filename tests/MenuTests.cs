@@ -28,29 +28,22 @@ public class MenuTests : EngineTest
     static readonly Type TextType = typeof(TextMeshProUGUI);
     static readonly Type RectType = typeof(RectTransform);
 
-    static GameObject NewObject(string name, Transform parent = null, params Type[] components)
-    {
-        var obj = new GameObject(name, components);
-        obj.transform.parent = parent;
-        return obj;
-    }
-
     static GameObject[] NewOptions(Transform parent, params string[] names)
     {
-        return Array.ConvertAll(names, name => NewObject(name, parent, RectType, TextType));
+        return Array.ConvertAll(names, name => Scenes.Child(parent, name, RectType, TextType));
     }
 
     static GameObject[] NewModeList(params string[] names)
     {
-        var list = NewObject("List").transform;
-        return Array.ConvertAll(names, name => NewObject(name, list, typeof(TextMeshPro)));
+        var list = new GameObject("List").transform;
+        return Array.ConvertAll(names, name => Scenes.Child(list, name, typeof(TextMeshPro)));
     }
 
     static void AddChildren(GameObject parent, params string[] names)
     {
         foreach (var name in names)
         {
-            NewObject(name, parent.transform, TextType, ImageType);
+            Scenes.Child(parent.transform, name, TextType, ImageType);
         }
     }
 
@@ -64,17 +57,6 @@ public class MenuTests : EngineTest
 
     static string Selected(OptionSelector selector) => selector.GetCurrentSelected().name;
 
-    static void Press(KeyCode key, int frames = 1)
-    {
-        Host.SetKey(key, true);
-        for (int i = 0; i < frames; i++)
-        {
-            Host.Step();
-        }
-        Host.SetKey(key, false);
-        Host.Step();
-    }
-
     static void PressEach(params KeyCode[] keys)
     {
         foreach (var key in keys)
@@ -85,7 +67,7 @@ public class MenuTests : EngineTest
 
     static T NewPost<T>(Transform posts, params string[] optionNames) where T : OptionSelector
     {
-        var post = NewObject(typeof(T).Name, posts).AddComponent<T>();
+        var post = Scenes.Child(posts, typeof(T).Name).AddComponent<T>();
         post.options = NewOptions(post.transform, optionNames);
         post.gameObject.SetActive(false);
         return post;
@@ -93,40 +75,40 @@ public class MenuTests : EngineTest
 
     void BuildCore()
     {
-        joysticks = NewObject("Rewired Input Manager").AddComponent<JoystickManager>();
-        singletons = NewObject("SingletonManager").AddComponent<SingletonManager>();
+        joysticks = new GameObject("Rewired Input Manager").AddComponent<JoystickManager>();
+        singletons = new GameObject("SingletonManager").AddComponent<SingletonManager>();
         singletons.latinFont = new TMP_FontAsset();
-        var loader = NewObject("SceneLoader", null, ImageType);
+        var loader = new GameObject("SceneLoader", ImageType);
         loader.AddComponent<SceneLoader>().fadeImage = loader.GetComponent<Image>();
     }
 
     void BuildMenu()
     {
         BuildCore();
-        NewObject("ScoresPersister").AddComponent<ScoresPersister>();
-        NewObject("Main Camera", null, typeof(Camera), typeof(PostProcessingBehaviour)).tag = "MainCamera";
-        NewObject("ModalFade", null, ImageType);
+        new GameObject("ScoresPersister").AddComponent<ScoresPersister>();
+        new GameObject("Main Camera", typeof(Camera), typeof(PostProcessingBehaviour)).tag = "MainCamera";
+        new GameObject("ModalFade", ImageType);
 
-        firstStage = NewObject("First").AddComponent<FirstMainMenuOptionSelector>();
+        firstStage = new GameObject("First").AddComponent<FirstMainMenuOptionSelector>();
         firstStage.options = NewOptions(firstStage.transform, "CoOp", "Versus", "Settings");
-        secondStage = NewObject("Second").AddComponent<SecondMainMenuOptionSelector>();
+        secondStage = new GameObject("Second").AddComponent<SecondMainMenuOptionSelector>();
         firstStage.secondOptionSelector = secondStage;
         secondStage.enabled = false;
         secondStage.firstOptionSelector = firstStage;
-        secondStage.CoOpSign = NewObject("CoOpSign");
-        secondStage.VersusSign = NewObject("VersusSign");
+        secondStage.CoOpSign = new GameObject("CoOpSign");
+        secondStage.VersusSign = new GameObject("VersusSign");
         secondStage.CoOpOptions = new(NewModeList("PlayTimeTrialOption", "PlayEndlessOption", "BackOption"));
-        NewObject("Lock", secondStage.CoOpOptions[1].transform);
+        Scenes.Child(secondStage.CoOpOptions[1].transform, "Lock");
         secondStage.VersusOptions = new(NewModeList("PlayKingOfTheHillOption", "PlayVsSurvivalOption", "PlayFootballOption", "BackOption"));
 
-        firstStage.settingsPanel = NewObject("SettingsPanel");
-        settings = NewObject("Settings", firstStage.settingsPanel.transform).AddComponent<SettingsOptionSelector>();
+        firstStage.settingsPanel = new GameObject("SettingsPanel");
+        settings = Scenes.Child(firstStage.settingsPanel.transform, "Settings").AddComponent<SettingsOptionSelector>();
         settings.options = NewOptions(settings.transform, "Sound", "Video", "Access", "Misc", "Credits", "Back");
         settings.firstMainMenuOptionSelector = firstStage;
-        settings.gameLogo = NewObject("Logo", null, ImageType).GetComponent<Image>();
+        settings.gameLogo = new GameObject("Logo", ImageType).GetComponent<Image>();
 
-        var posts = NewObject("Posts").transform;
-        settings._soundPost = NewObject("Sound", posts);
+        var posts = new GameObject("Posts").transform;
+        settings._soundPost = Scenes.Child(posts, "Sound");
         settings._soundPost.SetActive(false);
 
         graphics = NewPost<graphicsOptionSelector>(posts, "Res", "Windowed", "Apply", "Back");
@@ -136,7 +118,7 @@ public class MenuTests : EngineTest
 
         accessibility = NewPost<GameplayOptionSelector>(posts, "Speed", "Back");
         settings._accessibilityPost = accessibility.gameObject;
-        var slider = NewObject("Slider", null, typeof(Slider)).GetComponent<Slider>();
+        var slider = new GameObject("Slider", typeof(Slider)).GetComponent<Slider>();
         accessibility.gameSpeedSlider = slider;
         slider.minValue = 0.5f;
         slider.maxValue = 2;
@@ -148,7 +130,8 @@ public class MenuTests : EngineTest
         misc.controllerShareContainer = misc.options[1];
         AddChildren(misc.controllerShareContainer, "CheckboxTicked", "CheckboxEmpty");
 
-        credits = NewPost<CreditsController>(posts, "nextHolder", "backHolder");
+        credits = NewPost<CreditsController>(posts);
+        credits.options = Array.ConvertAll(new[] { "nextHolder", "backHolder" }, name => Scenes.Child(credits.transform, name, RectType));
         settings._credits = credits.gameObject;
         foreach (var option in credits.options)
         {
@@ -187,18 +170,18 @@ public class MenuTests : EngineTest
         {
             pad = ReInput.ConnectJoystick("Xbox");
         }
-        var splash = NewObject("Splash").AddComponent<SplashScreenController>();
-        splash.ControllerIcon = NewObject("Icon");
-        splash.leftIcon = NewObject("Left", null, RectType, ImageType);
+        var splash = new GameObject("Splash").AddComponent<SplashScreenController>();
+        splash.ControllerIcon = new GameObject("Icon");
+        splash.leftIcon = new GameObject("Left", RectType, ImageType);
         splash.leftIcon.SetActive(false);
-        splash.rightIcon = NewObject("Right", null, RectType, ImageType);
+        splash.rightIcon = new GameObject("Right", RectType, ImageType);
         splash.rightIcon.SetActive(false);
-        splash.middleControls = NewObject("MiddleControlsCanvas");
+        splash.middleControls = new GameObject("MiddleControlsCanvas");
         AddChildren(splash.middleControls, "HeaderText", "BarkText", "MoveText", "Player1Text", "Player2Text");
-        splash.fadeImage = NewObject("Fade", null, ImageType).GetComponent<Image>();
+        splash.fadeImage = new GameObject("Fade", ImageType).GetComponent<Image>();
         splash.fadeImage.color = Color.black;
-        splash.sheepSpinner = NewObject("Spinner");
-        splash.pressAButton = NewObject("PressA");
+        splash.sheepSpinner = new GameObject("Spinner");
+        splash.pressAButton = new GameObject("PressA");
         splash.pressAButton.SetActive(false);
         Host.Step();
         return splash;
@@ -269,7 +252,7 @@ public class MenuTests : EngineTest
         Assert.Equal(PLAYER_SELECT_SCENE, ActiveScene);
 
         Host.Reset();
-        NewObject("ExpoMode").AddComponent<ExpoModeController>().expoMode = true;
+        new GameObject("ExpoMode").AddComponent<ExpoModeController>().expoMode = true;
         BuildMenu();
         Press(Space);
         Host.Step();
@@ -300,13 +283,19 @@ public class MenuTests : EngineTest
     {
         BuildMenu();
         OpenSetting(1);
+        var text = graphics.options[0].GetComponent<TextMeshProUGUI>();
         Press(D);
-        Assert.Equal("1280 x 720", graphics.options[0].GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("1280 x 720", text.text);
+        PressEach(A, D);
+        Assert.Equal("1920 x 1080", text.text);
 
         PressEach(S, Space, S, Space);
-        Assert.True(Screen.currentResolution.width == 1280 && !Screen.fullScreen);
+        Assert.True(Screen.currentResolution.width == 1920 && !Screen.fullScreen);
         Host.Run(0.3f);
         Assert.False(IsActive(graphics));
+        Press(Space);
+        Host.Run(0.3f);
+        Assert.True(IsActive(graphics));
     }
 
     [Fact]
@@ -331,6 +320,7 @@ public class MenuTests : EngineTest
         Assert.True(PlayerPrefs.GetInt(CONTROLLER_SHARE, 1) == 0 && joysticks.getJoystickTypeByPlayer(2) == JoystickManager.JoystickType.KEYBOARD);
 
         Scenes.Game(GameManager.GameMode.TIME_TRIAL);
+        Scenes.Players(1);
         Host.Step();
         Assert.Equal(speed, Time.timeScale);
     }

@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -13,43 +12,30 @@ public class PlayerSelectTests : EngineTest
     QuadPlayerSelectScreenController[] seats = new QuadPlayerSelectScreenController[4];
     Image fade;
 
-    static GameObject Kid(GameObject parent, string name, params Type[] t)
-    {
-        var g = new GameObject(name, t);
-        g.transform.parent = parent.transform;
-        return g;
-    }
-
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step();
-        Host.SetKey(key, false);
-    }
-
     // The player select scene: input, loader with its fade, the how-to-play overlay and four seat panels.
-    void Select(int gameScene)
+    JoystickManager Select(int gameScene)
     {
         PlayerPrefs.SetInt(PlayerPrefsKeys.GAME_SCENE, gameScene);
-        Scenes.Input();
+        var input = Scenes.Input();
         fade = new GameObject("Fade").AddComponent<Image>();
         new GameObject("SceneLoader").AddComponent<SceneLoader>().fadeImage = fade;
         new GameObject("HowToPlay").AddComponent<Image>();
         new GameObject("SheepSpinner");
         for (int p = 1; p <= 4; p++) {
             var s = new GameObject("P" + p + "Panel");
-            foreach (var n in new[] { "JoinWrapper", "BackgroundMask", "PlayerNumHelperText", "ReadyButton", "ReadyHelperText" }) Kid(s, n);
-            Kid(s, "BigReadyText", typeof(RectTransform));
-            var a = Kid(s, "Arrows");
-            Kid(a, "Right");
-            Kid(a, "Left");
+            foreach (var n in new[] { "JoinWrapper", "BackgroundMask", "PlayerNumHelperText", "ReadyButton", "ReadyHelperText" }) Scenes.Child(s.transform, n);
+            Scenes.Child(s.transform, "BigReadyText", typeof(RectTransform));
+            var a = Scenes.Child(s.transform, "Arrows").transform;
+            Scenes.Child(a, "Right");
+            Scenes.Child(a, "Left");
             s.AddComponent<QuadPlayerSelectScreenUIController>();
             var c = seats[p - 1] = s.AddComponent<QuadPlayerSelectScreenController>();
             c.player = p;
-            c.doggos = new[] { Kid(s, "Doggo").AddComponent<Doggo>(), Kid(s, "Rex").AddComponent<Doggo>() };
+            c.doggos = new[] { Scenes.Child(s.transform, "Doggo", typeof(Doggo)).GetComponent<Doggo>(), Scenes.Child(s.transform, "Rex", typeof(Doggo)).GetComponent<Doggo>() };
         }
         new GameObject("PlayerSelect").AddComponent<QuadPlayerSelectScreenManager>().controllers = seats;
         Host.Step();
+        return input;
     }
 
     static (Localization.LanguageCode, string) Lang(string saved, SystemLanguage sys)
@@ -82,7 +68,7 @@ public class PlayerSelectTests : EngineTest
 
     static string Shown(JoystickDependentImage[] im) => string.Join(",", Array.ConvertAll(im, i => i.GetComponent<Image>().sprite.name));
     static JT[] Types(JoystickManager jm) => Array.ConvertAll(new[] { 1, 2, 3, 4 }, jm.getJoystickTypeByPlayer);
-    static bool[] Selecting() => Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ReInput.players.GetPlayer(i).GetButton("Select"));
+    string Joined() => string.Concat(Array.ConvertAll(seats, s => s.isPlayerActive() ? 1 : 0));
 
     [Fact]
     public void TheSavedLanguageElseTheSystemLanguagePicksTheLocalizerAndItsFont()
@@ -96,7 +82,7 @@ public class PlayerSelectTests : EngineTest
     [Fact]
     public void TheKeyboardStartsOnPlayersOneAndTwoAndAPadTakesTheirPair()
     {
-        var jm = Scenes.Input();
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
         var im = Images();
         Host.Step();
         Assert.Equal(new[] { JT.KEYBOARD, JT.KEYBOARD, JT.DISABLED, JT.DISABLED }, Types(jm));
@@ -107,40 +93,39 @@ public class PlayerSelectTests : EngineTest
         Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.KEYBOARD, JT.KEYBOARD }, Types(jm));
         Assert.Equal("x1,x2,k1,k2", Shown(im));
         pad.SetButton(0, true);
-        Assert.Equal(new[] { true, true, false, false }, Selecting());
-        pad.SetButton(0, false);
-        Host.SetKey(KeyCode.Space, true);
-        Assert.Equal(new[] { false, false, true, false }, Selecting());
-        Host.SetKey(KeyCode.Space, false);
+        Press(KeyCode.Space);
+        Assert.Equal("1110", Joined());
 
-        // Unplugging the only pad hands the keyboard back to players one and two.
+        // Unplugging the only pad hands the keyboard back to players one and two alone.
         ReInput.DisconnectJoystick(pad);
         Host.Step();
         Assert.Equal(new[] { JT.KEYBOARD, JT.KEYBOARD, JT.DISABLED, JT.DISABLED }, Types(jm));
         Assert.Equal("k1,k2,off,off", Shown(im));
-        Host.SetKey(KeyCode.Return, true);
-        Assert.True(Selecting()[1]);
+        Press(KeyCode.Escape);
+        Assert.Equal("0110", Joined());
     }
 
     [Fact]
     public void WithoutSharingEachPadHasOnePlayerAndTheKeyboardFillsIn()
     {
         PlayerPrefs.SetInt(PlayerPrefsKeys.CONTROLLER_SHARE, 0);
-        var jm = Scenes.Input();
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
         var im = Images();
+        Host.Step();
+        Assert.Equal("k1,k2,off,off", Shown(im));
         var pad = ReInput.ConnectJoystick("Sony DualShock 4");
         Host.Step();
         Assert.Equal(new[] { JT.PS4, JT.KEYBOARD, JT.KEYBOARD, JT.DISABLED }, Types(jm));
         Assert.Equal("p1,k1,k2,off", Shown(im));
         pad.SetButton(0, true);
-        Host.SetKey(KeyCode.Return, true);
-        Assert.Equal(new[] { true, false, true, false }, Selecting());
+        Press(KeyCode.Return);
+        Assert.Equal("1010", Joined());
     }
 
     [Fact]
     public void FourPadsGiveEachPlayerItsOwnAndTheOverrideSpritesUntilOneLeaves()
     {
-        var jm = Scenes.Input();
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
         var im = Images();
         var pads = Array.ConvertAll(new[] { "Xbox", "Sony DualShock 4", "Xbox", "Xbox" }, ReInput.ConnectJoystick);
         Host.Step();
@@ -148,13 +133,19 @@ public class PlayerSelectTests : EngineTest
         Assert.Equal(new[] { JT.XBOX, JT.PS4, JT.XBOX, JT.XBOX }, Types(jm));
         Assert.Equal("x4,p4,x4,x4", Shown(im));
         pads[2].SetButton(0, true);
-        Assert.Equal(new[] { false, false, true, false }, Selecting());
+        Host.Step();
+        Assert.Equal("0010", Joined());
 
         ReInput.DisconnectJoystick(pads[3]);
         Host.Step();
         Assert.False(jm.allFourControllers);
         Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.PS4, JT.PS4 }, Types(jm));
         Assert.Equal("x1,x2,p1,p2", Shown(im));
+
+        // The third pad, now unused, leaves the pairs as they are.
+        ReInput.DisconnectJoystick(pads[2]);
+        Host.Step();
+        Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.PS4, JT.PS4 }, Types(jm));
     }
 
     [Fact]
@@ -162,7 +153,11 @@ public class PlayerSelectTests : EngineTest
     {
         Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
         PlayerManager pm = null;
-        SceneManager.sceneLoaded += (s, m) => pm = Scenes.Players(1, Scenes.Dog("Doggo"), Scenes.Dog("Rex"));
+        SceneManager.sceneLoaded += (s, m) =>
+        {
+            Scenes.Game(GameManager.GameMode.TIME_TRIAL);
+            pm = Scenes.Players(1, Scenes.Dog("Doggo"), Scenes.Dog("Rex"));
+        };
         Press(KeyCode.Return);
         Assert.True(seats[1].isPlayerActive());
         Press(KeyCode.RightArrow);
@@ -190,7 +185,7 @@ public class PlayerSelectTests : EngineTest
         Press(KeyCode.Space);
         Press(KeyCode.Space);
         Host.Run(2);
-        Assert.False(DOTween.IsTweening(fade));
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
 
         Press(KeyCode.Return);
         Press(KeyCode.Return);
@@ -200,7 +195,8 @@ public class PlayerSelectTests : EngineTest
         Host.Run(0.5f);
         Assert.Equal((2, "Doggo", "Rex"), (PlayerPrefs.GetInt(PlayerPrefsKeys.NUM_PLAYERS),
             PlayerPrefs.GetString(PlayerPrefsKeys.PLAYER_ONE_MODEL), PlayerPrefs.GetString(PlayerPrefsKeys.PLAYER_TWO_MODEL)));
-        Assert.Equal(1, DOTween.Kill(fade));
+        Host.Run(0.6f);
+        Assert.Equal((SceneLoader.VERSUS_SURVIVAL_SCENE, Color.black), (SceneManager.GetActiveScene().buildIndex, fade.color));
     }
 
     [Fact]

@@ -60,7 +60,8 @@ public class SceneryTests : EngineTest
     [Fact]
     public void SceneryFollowsTheCameraTheClockAndItsTarget()
     {
-        Scenes.Game(GameManager.GameMode.TIME_TRIAL, 60);
+        Scenes.Game(GameManager.GameMode.TIME_TRIAL, 60).GAME_END_SCORE = -1;
+        Scenes.Players(1);
         var cam = Scenes.Camera();
         cam.transform.rotation = Quaternion.Euler(50, 30, 0);
         var board = Make<CameraFacingBillboard>("Billboard", 5, 0, 5);
@@ -100,7 +101,13 @@ public class SceneryTests : EngineTest
         cart.consumePath = true;
         Host.Run(1);
         Near(new Vector3(5, 0, 0), cart.transform.position, 0.2f);
-        Host.Run(1.5f);
+        float step = 0;
+        for (int i = 0; i < 90; i++) {
+            var was = cart.transform.position;
+            Host.Step();
+            step = Mathf.Max(step, Vector3.Distance(was, cart.transform.position));
+        }
+        Assert.True(step < 0.1f);
         Assert.True(pts[0] == null && pts[1] != null);
         Near(new Vector3(10, 0, 2.5f), cart.transform.position, 0.3f);
         Host.Run(1);
@@ -162,7 +169,9 @@ public class SceneryTests : EngineTest
         Assert.True(lone == null && other == null && left != null);
         Host.Run(10);
         Send(vol, "OnTriggerEnter", left);
-        Host.Run(8.1f);
+        Host.Run(7.9f);
+        Assert.True(left != null);
+        Host.Run(0.2f);
         Assert.True(left == null);
     }
 
@@ -189,7 +198,7 @@ public class SceneryTests : EngineTest
         Send(pen, "OnTriggerEnter", b);
         Host.Run(1);
         Assert.Equal(1, gate.rung);
-        Assert.True(timer.rung > 0);
+        Assert.InRange(timer.rung, 50, 60);
         Send(pen, "OnTriggerExit", a);
         Assert.Equal(1, pen.GetCount());
     }

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 // Lays out the objects a game scene holds, with their inspector values, as Unity's scene load would.
@@ -20,7 +21,7 @@ public static class Scenes
         dog.AddComponent<Rigidbody>();
         dog.AddComponent<CapsuleCollider>();
         dog.AddComponent<PlayerController>();
-        new GameObject("SheepRelativePosition").transform.parent = dog.transform;
+        Child(dog.transform, "SheepRelativePosition");
         return Host.Prefab(dog);
     }
 
@@ -46,14 +47,11 @@ public static class Scenes
         sheep.AddComponent<Animator>();
         sheep.AddComponent<LoopingSound>();
         sheep.AddComponent<SheepController>();
-        var particles = new GameObject("AttractParticles").AddComponent<ParticleSystem>();
-        particles.transform.parent = sheep.transform;
-        var main = particles.main;
+        var main = Child(sheep.transform, "AttractParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
         main.loop = true;
-        var blob = new GameObject("ShadowBlob").transform;
-        blob.parent = sheep.transform;
-        new GameObject("Blob").transform.parent = blob;
-        new GameObject("Blob").transform.parent = blob;
+        var blob = Child(sheep.transform, "ShadowBlob").transform;
+        Child(blob, "Blob");
+        Child(blob, "Blob");
         return Host.Prefab(sheep);
     }
 
@@ -63,8 +61,7 @@ public static class Scenes
         fm.sheepPrefabs = new[] { Sheep() };
         fm.numNeighbours = 4;
         fm.minTeamFlockSplit = 1;
-        var spawner = new GameObject("Spawner").AddComponent<SheepSpawner>();
-        spawner.transform.parent = fm.transform;
+        var spawner = Child(fm.transform, "Spawner", typeof(SheepSpawner)).GetComponent<SheepSpawner>();
         spawner.numSheep = numSheep;
         spawner.maxDistFromSpawn = new Vector2(spread, spread);
         spawner.minDistFromOtherSheep = new Vector2(1, 1);
@@ -76,5 +73,13 @@ public static class Scenes
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.AddComponent<CameraController>();
         return cam.AddComponent<Camera>();
+    }
+
+    // A new object under parent (none when null).
+    public static GameObject Child(Transform parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.parent = parent;
+        return go;
     }
 }

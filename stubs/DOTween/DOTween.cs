@@ -10,7 +10,7 @@ using UO = UnityEngine.Object;
 namespace DG.Tweening.Core
 {
     public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
+    public delegate void DOSetter<in T>(T value);
 }
 
 namespace DG.Tweening
@@ -152,7 +152,7 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween { t.ease = animCurve.Evaluate; return t; }
+        public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { t.ease = curve.Evaluate; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween => t.SetLoops(loops, LoopType.Restart);
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
@@ -203,7 +203,7 @@ namespace DG.Tweening
                 if (mode == RotateMode.Fast) return f => target.rotation = f == 1 ? qb : Quaternion.Slerp(q, qb, f);
                 return f => target.rotation = Quaternion.Euler(a * (1 - f) + b * f);
             });
-        // no parent propagation in the engine stand-in: local = world
+        // the engine stand-in has no local rotation (a Transform moves and turns its children, but does not scale them), so this turns the world rotation
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
             target.DORotate(endValue, duration, mode);
         public static Tweener DOShakeScale(this Transform target, float duration, float strength, int vibrato, float randomness, bool fadeOut) =>

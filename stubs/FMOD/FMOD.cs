@@ -13,17 +13,15 @@ namespace FMODUnity
         // One line a call: "PlayOneShot <path>", "PlayOneShotAttached <path>", "CreateInstance <path>",
         // "start <path>", "setParameterByName <path> <name> <value>".
         public static readonly List<string> log = new List<string>();
-        public static readonly List<Vector3> positions = new List<Vector3>();
 
         static RuntimeManager()
         {
-            Host.Resetting += () => { log.Clear(); positions.Clear(); };
+            Host.Resetting += () => log.Clear();
         }
 
         public static void PlayOneShot(string path, Vector3 position = default)
         {
             log.Add("PlayOneShot " + path);
-            positions.Add(position);
         }
 
         public static void PlayOneShotAttached(string path, GameObject gameObject)
@@ -45,11 +43,11 @@ namespace FMOD.Studio
     {
         private readonly string path;
 
-        public EventInstance(string path) { this.path = path; }
+        internal EventInstance(string path) { this.path = path; }
 
         public void start() { FMODUnity.RuntimeManager.log.Add("start " + path); }
 
-        public void setParameterByName(string name, float value, bool ignoreseekspeed = false)
+        public void setParameterByName(string name, float value, bool ignoreSeekSpeed = false)
         {
             FMODUnity.RuntimeManager.log.Add("setParameterByName " + path + " " + name + " " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }

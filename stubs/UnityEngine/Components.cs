@@ -16,29 +16,23 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse }
 
     // No gravity and no contacts: each FixedUpdate the host moves the object by velocity * deltaTime.
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1;
+        internal float mass { get; set; } = 1;
         public float drag { get; set; }
-        public bool isKinematic { get; set; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode switch
-        {
-            ForceMode.Force => force * Time.deltaTime / mass,
-            ForceMode.Acceleration => force * Time.deltaTime,
-            ForceMode.Impulse => force / mass,
-            _ => force
-        };
+        internal bool isKinematic { get; set; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.Impulse ? force / mass : force * Time.deltaTime / mass;
     }
 
     public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Vector3 center { get; set; }
+        internal Vector3 center { get; set; }
         internal abstract Vector3 Size { get; }
     }
 
@@ -51,7 +45,7 @@ namespace UnityEngine
     public class CapsuleCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2;
+        internal float height { get; set; } = 2;
         internal override Vector3 Size => new Vector3(2 * radius, height, 2 * radius);
     }
 
@@ -60,7 +54,6 @@ namespace UnityEngine
         public Collision(GameObject other) { gameObject = other; }
         public GameObject gameObject { get; }
         public Transform transform => gameObject.transform;
-        public Collider collider => gameObject.GetComponent<Collider>();
     }
 
     public struct RaycastHit
@@ -119,7 +112,7 @@ namespace UnityEngine
         int value;
         static readonly Dictionary<string, int> names = new();
         public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
+        public static implicit operator LayerMask(int bits) => new LayerMask { value = bits };
         internal static void Reset()
         {
             names.Clear();
@@ -142,18 +135,19 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, float> floats = new();
+        readonly Dictionary<string, float> floats = new();
         public string state;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
         public void CrossFade(string stateName, float normalizedTransitionDuration) => state = stateName;
     }
 
-    // A non-looping system stops being alive main.duration seconds (scaled time) after Play.
+    // A non-looping system stops being alive a second (scaled time) after Play.
     public sealed class ParticleSystem : Component
     {
+        const float duration = 1;
         bool playing, loop;
-        float start, duration = 1, rotZ;
+        float start, rotZ;
         Vector3 shapeRot;
         public bool playOnAwake { get; set; }
         public bool isPlaying => playing && (loop || Time.time < start + duration);
@@ -166,7 +160,6 @@ namespace UnityEngine
         public struct MainModule
         {
             internal ParticleSystem ps;
-            public float duration { get => ps.duration; set => ps.duration = value; }
             public bool loop { get => ps.loop; set => ps.loop = value; }
             public float startRotationZMultiplier { get => ps.rotZ; set => ps.rotZ = value; }
         }

@@ -85,9 +85,10 @@ namespace UnityEngine
 
         static void Purge() { all.RemoveAll(c => c.dead); objs.RemoveAll(g => g.dead); }
 
+        // Only the behaviours live as the pass begins: one enabled during it gets its first call next frame, as in Unity.
         static void Pass(string n)
         {
-            foreach (var c in all.ToArray()) if (c is MonoBehaviour m && m.live && m.started && !m.dead) Call(m, n);
+            foreach (var c in all.FindAll(x => x is MonoBehaviour b && b.live && b.started)) if (c is MonoBehaviour m && m.live && !m.dead) Call(m, n);
         }
 
         // Brings a component's Awake/OnEnable/OnDisable up to date with its object's state.
@@ -190,7 +191,7 @@ namespace UnityEngine
                 if (a is Component)
                     for (var t = a.GetType(); t != typeof(Component); t = t.BaseType)
                         foreach (var f in t.GetFields(Decl))
-                            if (!f.IsDefined(typeof(NonSerializedAttribute)) && (t.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && Ser(f.FieldType)))
+                            if (!f.IsDefined(typeof(NonSerializedAttribute)) && (t.Assembly == typeof(Object).Assembly || f.IsPublic && !f.IsInitOnly && Ser(f.FieldType)))
                                 f.SetValue(b, Copy(f.GetValue(a), map, 0));
             if (parent) // placed relative to its new parent, as Unity does by default
             {
@@ -251,19 +252,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        static double t, ut, tl; // accumulated in double, as the engine does
+        static double t, tl; // accumulated in double, as the engine does
         public static int frameCount { get; private set; }
-        public static float unscaledTime => (float)ut;
         public static float unscaledDeltaTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float time => (float)t;
         public static float timeSinceLevelLoad => (float)tl;
         public static float timeScale { get; set; } = 1;
-        internal static void Reset() { frameCount = 0; t = ut = tl = unscaledDeltaTime = deltaTime = 0; timeScale = 1; }
+        internal static void Reset() { frameCount = 0; t = tl = unscaledDeltaTime = deltaTime = 0; timeScale = 1; }
         internal static void LevelLoaded() => tl = 0;
         internal static void Advance(float dt)
         {
-            frameCount++; unscaledDeltaTime = dt; ut += dt;
+            frameCount++; unscaledDeltaTime = dt;
             deltaTime = dt * timeScale; t += deltaTime; tl += deltaTime;
         }
     }
@@ -328,7 +328,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
     public struct Scene { public int buildIndex { get; internal set; } }
     public static class SceneManager
     {

@@ -9,20 +9,15 @@ public struct Vector2
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public static Vector2 zero => new(0, 0);
-    public static Vector2 one => new(1, 1);
-    public float this[int i] { get => i switch { 0 => x, 1 => y, _ => throw new IndexOutOfRangeException() }; set => _ = i switch { 0 => x = value, 1 => y = value, _ => throw new IndexOutOfRangeException() }; }
-    public float sqrMagnitude => x * x + y * y;
+    internal float sqrMagnitude => x * x + y * y;
     public float magnitude => MathF.Sqrt(sqrMagnitude);
     public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-    public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
     public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
     public static Vector2 operator *(float d, Vector2 a) => a * d;
     public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
@@ -40,30 +35,27 @@ public struct Vector3
     public static Vector3 up => new(0, 1, 0);
     public static Vector3 down => new(0, -1, 0);
     public static Vector3 right => new(1, 0, 0);
-    public static Vector3 left => new(-1, 0, 0);
     public static Vector3 forward => new(0, 0, 1);
-    public static Vector3 back => new(0, 0, -1);
     public float this[int i]
     {
         get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() };
         set => _ = i switch { 0 => x = value, 1 => y = value, 2 => z = value, _ => throw new IndexOutOfRangeException() };
     }
-    public float sqrMagnitude => x * x + y * y + z * z;
+    internal float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => MathF.Sqrt(sqrMagnitude);
     public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-    public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+    internal static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-    public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) { float m = (b - a).magnitude; return m <= d || m == 0 ? b : a + (b - a) / m * d; }
+    internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public override bool Equals(object o) => o is Vector3 v && (x, y, z) == (v.x, v.y, v.z);
     public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -72,8 +64,8 @@ public struct Vector3
 
 public struct Quaternion
 {
-    public float x, y, z, w;
-    public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    internal float x, y, z, w;
+    internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     public static Quaternion identity => new(0, 0, 0, 1);
     // Unity's order: Z, then X, then Y.
     public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
@@ -93,13 +85,13 @@ public struct Quaternion
         }
     }
     static float Deg(double r) { float d = Mathf.Repeat((float)(r * (180 / Math.PI)), 360); return d >= 360 ? 0 : d; }
-    public static Quaternion AngleAxis(float angle, Vector3 axis)
+    internal static Quaternion AngleAxis(float angle, Vector3 axis)
     {
         Vector3 n = axis.normalized; float h = angle * Mathf.Deg2Rad / 2, s = MathF.Sin(h);
         return n == Vector3.zero ? identity : new(n.x * s, n.y * s, n.z * s, MathF.Cos(h));
     }
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-    public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+    internal static Quaternion LookRotation(Vector3 forward, Vector3 up)
     {
         // aim forward at f, then roll about f until up lies in the f-up plane
         Vector3 f = forward.normalized, u = Vector3.Cross(f, Vector3.Cross(up, f));
@@ -122,13 +114,13 @@ public struct Quaternion
         double m = Math.Sqrt(x * x + y * y + z * z + w * w);
         return new((float)(x / m), (float)(y / m), (float)(z / m), (float)(w / m));
     }
-    public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+    internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
     public static float Angle(Quaternion a, Quaternion b)
     {
         float d = MathF.Min(MathF.Abs(Dot(a, b)), 1);
         return d > 1 - 1e-6f ? 0 : MathF.Acos(d) * 2 * Mathf.Rad2Deg;
     }
-    public static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
+    internal static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
     public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
     {
         t = Mathf.Clamp01(t);
@@ -157,16 +149,13 @@ public struct Color
     public Color(float r, float g, float b) : this(r, g, b, 1) { }
     public static Color white => new(1, 1, 1);
     public static Color black => new(0, 0, 0);
-    public static Color red => new(1, 0, 0);
-    public static Color green => new(0, 1, 0);
-    public static Color blue => new(0, 0, 1);
     public static Color Lerp(Color x, Color y, float t)
     {
         t = Mathf.Clamp01(t);
         return new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
     }
     // As Unity: equal when the RGBA difference is shorter than 1e-5.
-    public static bool operator ==(Color x, Color y) => Sq(x.r - y.r) + Sq(x.g - y.g) + Sq(x.b - y.b) + Sq(x.a - y.a) < 9.99999944E-11f;
+    public static bool operator ==(Color x, Color y) => Sq(x.r - y.r) + Sq(x.g - y.g) + Sq(x.b - y.b) + Sq(x.a - y.a) < 1e-10f;
     static float Sq(float f) => f * f;
     public static bool operator !=(Color x, Color y) => !(x == y);
     public override bool Equals(object o) => o is Color c && (r, g, b, a) == (c.r, c.g, c.b, c.a);
@@ -176,29 +165,19 @@ public struct Color
 
 public static class Mathf
 {
-    public const float PI = MathF.PI, Infinity = float.PositiveInfinity, Epsilon = float.Epsilon;
-    public const float Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
+    internal const float PI = MathF.PI, Rad2Deg = 180 / PI;
+    public const float Infinity = float.PositiveInfinity, Deg2Rad = PI / 180;
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
-    public static float Clamp01(float v) => Clamp(v, 0, 1);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+    internal static float Clamp01(float v) => Clamp(v, 0, 1);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Max(params float[] v) { float m = v.Length > 0 ? v[0] : 0; foreach (float f in v) m = Max(m, f); return m; }
     public static float Abs(float f) => MathF.Abs(f);
     public static float Floor(float f) => MathF.Floor(f);
-    public static float Sqrt(float f) => MathF.Sqrt(f);
-    public static float Pow(float f, float p) => MathF.Pow(f, p);
     public static float Sin(float f) => MathF.Sin(f);
     public static float Cos(float f) => MathF.Cos(f);
-    public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-    public static float Round(float f) => MathF.Round(f);
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
-    public static float Repeat(float t, float len) => Clamp(t - MathF.Floor(t / len) * len, 0, len);
-    public static float MoveTowards(float a, float b, float d) => MathF.Abs(b - a) <= d ? b : a + Sign(b - a) * d;
+    internal static float Repeat(float t, float len) => Clamp(t - MathF.Floor(t / len) * len, 0, len);
 }
 
 public static class Random
@@ -210,7 +189,6 @@ public static class Random
     public static float Range(float min, float max) => min + (max - min) * value;
     static float Turn => value * 2 * Mathf.PI;
     public static Vector2 insideUnitCircle { get { float a = Turn, r = MathF.Sqrt(value); return new(r * MathF.Cos(a), r * MathF.Sin(a)); } }
-    public static Vector3 onUnitSphere { get { float z = value * 2 - 1, a = Turn, r = MathF.Sqrt(1 - z * z); return new(r * MathF.Cos(a), r * MathF.Sin(a), z); } }
     public static Quaternion rotation // uniform (Shoemake)
     {
         get { float u = value, a = Turn, b = Turn, p = MathF.Sqrt(1 - u), q = MathF.Sqrt(u); return new(p * MathF.Sin(a), p * MathF.Cos(a), q * MathF.Sin(b), q * MathF.Cos(b)); }
@@ -231,7 +209,6 @@ public class AnimationCurve
     readonly List<Keyframe> k = new();
     public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
     public Keyframe[] keys { get => k.ToArray(); set { k.Clear(); foreach (var x in value ?? new Keyframe[0]) Insert(x); } }
-    public int length => k.Count;
     int Insert(Keyframe key) { int i = k.FindLastIndex(x => x.time <= key.time) + 1; k.Insert(i, key); return i; }
     public int MoveKey(int index, Keyframe key)
     {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity's code): Object, GameObject, Component, Behaviour, MonoBehaviour, Transform, RectTransform, WaitForSeconds and the Header/SerializeField attributes.
+// Stand-in for the Unity engine (not Unity's code): Object, GameObject, Component, Behaviour, MonoBehaviour, Transform, RectTransform, WaitForSeconds and the Header attribute.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && (tr.par == null || tr.par.go.activeInHierarchy);
+        internal bool activeInHierarchy => active && (tr.par == null || tr.par.go.activeInHierarchy);
         internal GameObject Root => tr.par == null ? this : tr.par.go.Root;
         internal bool Live => !dead && activeInHierarchy && !Root.prefab;
         public static GameObject Find(string name)
@@ -70,7 +70,7 @@ namespace UnityEngine
             foreach (var c in comps) if (c is T t) return t;
             return default;
         }
-        public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T t) l.Add(t); return l.ToArray(); }
+        internal T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T t) l.Add(t); return l.ToArray(); }
         public T GetComponentInChildren<T>() { var a = GetComponentsInChildren<T>(false); return a.Length > 0 ? a[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); Collect(this, l, includeInactive, true); return l.ToArray(); }
         // The object itself is always searched; includeInactive decides which children are (as Unity).
@@ -190,5 +190,4 @@ namespace UnityEngine
     }
 
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 }
