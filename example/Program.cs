@@ -14,6 +14,9 @@ gm.gameMode = GameManager.GameMode.TIME_TRIAL;
 gm.GAME_END_SECONDS = 30;
 new GameObject("JoystickManager", typeof(JoystickManager));
 At(new GameObject("Ground", typeof(BoxCollider)), 0, -0.5f, 55).GetComponent<BoxCollider>().size = new Vector3(80, 1, 80);
+// The fence the sheep bounce off.
+foreach (var (x, z, w, d) in new[] { (-22f, 55f, 1f, 44f), (22f, 55f, 1f, 44f), (0f, 33f, 44f, 1f), (0f, 77f, 44f, 1f) })
+    At(new GameObject("Fence", typeof(BoxCollider)) { tag = "cylinder_bounds", layer = LayerMask.NameToLayer("Bounds") }, x, 1, z).GetComponent<BoxCollider>().size = new Vector3(w, 2, d);
 
 var dog = new GameObject("Doggo", typeof(Rigidbody), typeof(BoxCollider), typeof(PlayerController)) { tag = "Player" };
 Child(dog, "SheepRelativePosition");
@@ -22,7 +25,7 @@ pm.playerPrefabs = new[] { Host.Prefab(dog) };
 pm.spawnPoints = Enumerable.Range(0, 4).Select(i => At(new GameObject("SpawnPoint" + i), 6 * i - 9, 0, 40).transform).ToArray();
 
 var sheep = new GameObject("Sheep", typeof(Rigidbody), typeof(CapsuleCollider), typeof(CapsuleCollider), typeof(Animator),
-    typeof(LoopingSound), typeof(SheepController)) { tag = "Sheep", layer = LayerMask.NameToLayer("Sheep") };
+    typeof(LoopingSound), typeof(SheepController)) { tag = "sheep", layer = LayerMask.NameToLayer("Sheep") };
 sheep.GetComponent<LoopingSound>().path = "event:/game/sheep/baa";
 sheep.GetComponent<Rigidbody>().drag = 30;
 Child(sheep, "AttractParticles").AddComponent<ParticleSystem>();
@@ -42,9 +45,14 @@ ss.minDistFromOtherSheep = new Vector2(1.5f, 1.5f);
 
 var anvil = new GameObject("Anvil", typeof(Rigidbody), typeof(BoxCollider), typeof(AnvilController), typeof(Falls));
 var ac = anvil.GetComponent<AnvilController>();
+ac.squashRadius = 3;
+ac.floaterPrefab = Host.Prefab(new GameObject("Floaty", typeof(Rigidbody), typeof(TextMeshPro), typeof(SheepDeathUIFloaty)));
 ac.target = Host.Prefab(new GameObject("AnvilTarget"));
 ac.dustRing = Host.Prefab(new GameObject("DustRing", typeof(ParticleSystem), typeof(AutoDestroyParticleSystem))).GetComponent<ParticleSystem>();
 var bomb = new GameObject("Bomb", typeof(Rigidbody), typeof(Bomb), typeof(Falls));
+bomb.GetComponent<Rigidbody>().mass = 2;
+bomb.GetComponent<Bomb>().blastRadius = 3;
+new GameObject("ExplosionQueuer", typeof(ExplosionQueuer));
 var pace = new GameObject("TimeTrialPaceManager").AddComponent<TimeTrialPaceManager>();
 pace.anvilSpawner = Spawner<FuzzyRepeatSpawner>("AnvilSpawner", Host.Prefab(anvil), 3, 6);
 pace.bombSpawner = Spawner<FuzzyRepeatBombSpawner>("BombSpawner", Host.Prefab(bomb), 2, 4);
@@ -54,6 +62,7 @@ pace.sheepInABoxSpawners = new FuzzyRepeatSpawner[0];
 
 var time = Hud<CountdownTimeUIController>("Time");
 var score = Hud<TimeTrialScoreUIController>("Score");
+new GameObject("DamageFlash", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(DamageFlash));
 At(new GameObject("Main Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" }, 0, 35, 15);
 
 KeyCode[] keys = { KeyCode.D, KeyCode.W, KeyCode.A, KeyCode.S };

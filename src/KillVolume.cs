@@ -15,6 +15,11 @@ public class KillVolume : MonoBehaviour
             {
                 Destroy(other.transform.parent.gameObject);
             }
+            else if (other.GetComponent<SheepController>() != null)
+            {
+                // A sheep dies, so its team loses the point.
+                other.GetComponent<SheepController>().Die(null);
+            }
             else
             {
                 Destroy(other.gameObject);   

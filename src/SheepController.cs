@@ -31,6 +31,24 @@ public class SheepController : MonoBehaviour
 
     public bool markedForDeath = false;
 
+    /// <summary>
+    /// A sheep dies once: it leaves the given remains (or none) where it stood, its team loses the
+    /// point (in football every sheep sits on team 0 and the carts score, so scores stay) and it is
+    /// destroyed. Returns the remains.
+    /// </summary>
+    public GameObject Die(GameObject remains)
+    {
+        if (markedForDeath) return null;
+        markedForDeath = true;
+        GameObject left = remains != null ? Instantiate(remains, transform.position, transform.rotation) : null;
+        if (egm.getGameMode() != GameManager.GameMode.FOOTBALL)
+        {
+            team.scoreController.DecrementScore();
+        }
+        Destroy(gameObject);
+        return left;
+    }
+
     private FlockManager flockManager;
     private List<Tuple<float, GameObject>> nearestNeighbors;
     private float minSpeed = 1.5f;

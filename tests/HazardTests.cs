@@ -1,10 +1,15 @@
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Mode = GameManager.GameMode;
 
 public class HazardTests : EngineTest
 {
+    FlockManager flock;
+    PlayerManager players;
+
     static GameObject Prefab(string name, params System.Type[] types) => Host.Prefab(new GameObject(name, types));
 
     static FallingPowerupContainer Crate() => DropPrefab<FallingPowerupContainer>("Crate");
@@ -49,6 +54,41 @@ public class HazardTests : EngineTest
         gm.GAME_END_SCORE = -1;
         Scenes.Players(1);
         return gm;
+    }
+
+    // A round of two dogs and six sheep, three a team, with what hazards reach: the bomb queue, the damage flash, the camera.
+    GameManager Field(Mode mode, float countdown = 0)
+    {
+        PlayerPrefs.SetInt(PlayerPrefsKeys.PLAYER_TWO_ACTIVE, 1);
+        Scenes.Input();
+        var gm = Scenes.Game(mode);
+        gm.countdownSeconds = countdown;
+        players = Scenes.Players(2);
+        flock = Scenes.Flock(6);
+        Scenes.Camera();
+        new GameObject("ExplosionQueuer", typeof(ExplosionQueuer));
+        new GameObject("DamageFlash", typeof(Image), typeof(DamageFlash));
+        Host.Step();
+        return gm;
+    }
+
+    GameObject Sheep(int id, float x, float z = 0)
+    {
+        flock.flock[id].transform.position = new Vector3(x, 0, z);
+        return flock.flock[id];
+    }
+
+    int Score(int team) => players.GetTeams()[team].scoreController.GetScore();
+    static int Deaths => FMODUnity.RuntimeManager.log.FindAll(line => line == "PlayOneShot " + FMODPaths.SHEEP_DEATH).Count;
+    static void Land(Component drop) => drop.gameObject.SendMessage("OnCollisionEnter", new Collision(new GameObject("Ground")));
+
+    static Bomb NewBomb(float x, float fuse)
+    {
+        var bomb = new GameObject("Bomb").AddComponent<Bomb>();
+        bomb.transform.position = new Vector3(x, 0, 0);
+        bomb.blastRadius = 2;
+        bomb.fuse = fuse;
+        return bomb;
     }
 
     // The oldest live object of that name, renamed so the next call finds a newer one.
@@ -192,27 +232,30 @@ public class HazardTests : EngineTest
     }
 
     [Fact]
-    public void ADropMarksItsSpotStunsADogOrDropsLoot()
+    public void ADropMarksItsSpotAnAnvilStunsADogSparingItsSheepOrLootDrops()
     {
-        var cam = Scenes.Camera().transform;
-        Round(Mode.TIME_TRIAL);
-        var onDog = Object.Instantiate(Crate(), new Vector3(2, 60, 3), Quaternion.identity);
-        var onGround = Object.Instantiate(onDog, new Vector3(-4, 60, 0), Quaternion.identity);
+        Field(Mode.SPLIT_VS, 1e6f);
+        var cam = Camera.main.transform;
+        var dog = players.GetPlayers()[0].gameObject;
+        var sheep = Sheep(0, dog.transform.position.x + 1, dog.transform.position.z);
+        var onDog = Object.Instantiate(DropPrefab<AnvilController>("Anvil"), new Vector3(2, 60, 3), Quaternion.identity);
+        var onGround = Object.Instantiate(Crate(), new Vector3(-4, 60, 0), Quaternion.identity);
         Host.Run(1);
-        var dog = GameObject.Find("Doggo(Clone)");
         var mark = onDog.target.transform;
         Assert.Equal(new Vector3(2, 0.1f, 3), mark.position);
         Assert.Equal(1.15f, mark.localScale.x, 3);
-        Assert.Equal("PlayOneShot event:/game/target/red", FMODUnity.RuntimeManager.log[0]);
+        Assert.Contains("PlayOneShot event:/game/target/red", FMODUnity.RuntimeManager.log);
 
+        onDog.transform.position = dog.transform.position;
         onDog.gameObject.SendMessage("OnCollisionEnter", new Collision(dog));
         Host.Step();
         Assert.True(dog.GetComponent<PlayerController>().IsStunned());
-        Assert.False(onDog || mark || GameObject.Find("Boost(Clone)") || GameObject.Find("Lure(Clone)"));
+        Assert.True(sheep && Score(0) == 3);
+        Assert.False(onDog || mark);
         Assert.True(GameObject.Find("Dust(Clone)").GetComponent<ParticleSystem>().isPlaying);
         Assert.NotEqual(Vector3.zero, cam.position);
 
-        onGround.gameObject.SendMessage("OnCollisionEnter", new Collision(new GameObject("Ground")));
+        Land(onGround);
         Host.Step();
         string loot = onGround.GetContains() == 0 ? "Boost(Clone)" : "Lure(Clone)";
         Assert.Equal(new Vector3(-4, 0, 0), GameObject.Find(loot).transform.position);
@@ -259,23 +302,75 @@ public class HazardTests : EngineTest
     }
 
     [Fact]
-    public void QueuedBombsBlowTogetherSpookingNearSheep()
+    public void HazardsKillATeamsSheepUntilItsScoreEndsASplitRound()
     {
-        Scenes.Game(Mode.TIME_TRIAL);
-        Scenes.Players(1);
-        var sheep = Scenes.Flock(6, 5).flock.Values;
-        new GameObject("Q").AddComponent<ExplosionQueuer>();
-        Host.Run(0.05f);
-        var near = new GameObject("Bomb").AddComponent<Bomb>();
-        near.blastRadius = 3;
-        var far = Object.Instantiate(near, new Vector3(100, 0, 0), Quaternion.identity);
-        ExplosionQueuer.AddBomb(near);
-        ExplosionQueuer.AddBomb(far);
-        ExplosionQueuer.BlowBombs();
-        var inBlast = sheep.Select(one => one.transform.position.magnitude <= 3).ToList();
-        Assert.Equal(inBlast, sheep.Select(one => one.GetComponent<SheepController>().spooked > 0));
+        var gm = Field(Mode.SPLIT_VS);
+        var anvil = Object.Instantiate(DropPrefab<AnvilController>("Anvil"), new Vector3(-10, 1, 0), Quaternion.identity);
+        anvil.floaterPrefab = Prefab("Floaty", typeof(Rigidbody), typeof(TextMeshPro), typeof(SheepDeathUIFloaty));
+        var bomb = NewBomb(-20, 0);
         Host.Step();
-        Assert.False(near || far);
+        Assert.Equal(GameManager.State.PLAYING, gm.GetGameState());
+        Sheep(0, -10);
+        Sheep(2, -11);
+        Sheep(4, -19);
+        Land(anvil);
+        Land(bomb);
+        Host.Step();
+        Host.Step();
+        Assert.Equal(GameManager.State.ENDING, gm.GetGameState());
+        Assert.Equal((0, 3, 3), (Score(0), Score(1), Deaths));
+        Assert.Equal("-2", GameObject.Find("Floaty(Clone)").GetComponent<TextMeshPro>().text);
+        Assert.True(GameObject.Find("DamageFlash").GetComponent<Image>().color.a > 0);
+        Assert.Equal(new Vector3(-10, 0, 0), TakeNext("Squashed(Clone)").position);
+        Assert.Equal(new Vector3(-11, 0, 0), TakeNext("Squashed(Clone)").position);
+        Assert.True(TakeNext("Ragdoll(Clone)").GetComponent<Rigidbody>().velocity.x > 1);
+    }
+
+    [Fact]
+    public void ASheepDiesOnceAndInFootballItsTeamKeepsTheScore()
+    {
+        Field(Mode.SPLIT_VS);
+        var boulder = Object.Instantiate(BoulderPrefab()).transform.Find("Boulder").gameObject;
+        var kill = new GameObject("Kill").AddComponent<KillVolume>();
+        kill.tag = "sheep";
+        Host.Step();
+        var sheep = flock.flock[0];
+        boulder.SendMessage("OnCollisionEnter", new Collision(sheep));
+        kill.gameObject.SendMessage("OnTriggerEnter", sheep.GetComponent<Collider>());
+        kill.gameObject.SendMessage("OnTriggerEnter", flock.flock[2].GetComponent<Collider>());
+        Host.Step();
+        Assert.Equal((1, 2), (Score(0), Deaths));
+        Assert.False(sheep);
+        Assert.NotNull(TakeNext("Squashed(Clone)"));
+        Assert.Contains("PlayOneShot " + FMODPaths.SHEEP_BOULDERISE, FMODUnity.RuntimeManager.log);
+
+        Host.Reset();
+        Field(Mode.FOOTBALL);
+        kill = new GameObject("Kill").AddComponent<KillVolume>();
+        kill.tag = "sheep";
+        Host.Step();
+        sheep = flock.flock[1];
+        kill.gameObject.SendMessage("OnTriggerEnter", sheep.GetComponent<Collider>());
+        Host.Step();
+        Assert.False(sheep);
+        Assert.Equal((0, 0, 0), (Score(0), Score(1), Deaths));
+    }
+
+    [Fact]
+    public void LandedBombsWaitForTheFuseThenBlowTogether()
+    {
+        Field(Mode.SPLIT_VS, 1e6f);
+        GameObject near = Sheep(0, -9), shaken = Sheep(2, -13), other = Sheep(1, 10.5f);
+        Bomb early = NewBomb(-10, 1), late = NewBomb(10, 1);
+        Land(early);
+        Host.Run(0.5f);
+        Land(late);
+        Host.Run(0.45f);
+        Assert.True(early && late && near && other);
+        Host.Run(0.1f);
+        Assert.False(early || late || near || other);
+        Assert.True(shaken && shaken.GetComponent<SheepController>().spooked > 0);
+        Assert.NotNull(TakeNext("Ragdoll(Clone)"));
     }
 
     [Fact]

@@ -46,7 +46,9 @@ public static class Scenes
         sheep.AddComponent<CapsuleCollider>();
         sheep.AddComponent<Animator>();
         sheep.AddComponent<LoopingSound>();
-        sheep.AddComponent<SheepController>();
+        var sc = sheep.AddComponent<SheepController>();
+        sc.SquashedPrefab = Host.Prefab(new GameObject("Squashed", typeof(BoxCollider), typeof(MeshFilter), typeof(FlatSheepController)));
+        sc.RagdollPrefab = Host.Prefab(new GameObject("Ragdoll", typeof(Rigidbody), typeof(SheepRagdollController)) { tag = "sheepRagdoll" });
         var main = Child(sheep.transform, "AttractParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
         main.loop = true;
         var blob = Child(sheep.transform, "ShadowBlob").transform;

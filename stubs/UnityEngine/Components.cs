@@ -22,7 +22,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        internal float mass { get; set; } = 1;
+        public float mass { get; set; } = 1;
         public float drag { get; set; }
         internal bool isKinematic { get; set; }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.Impulse ? force / mass : force * Time.deltaTime / mass;
