@@ -200,6 +200,47 @@ public class PlayerSelectTests : EngineTest
     }
 
     [Fact]
+    public void TwoUnsharedPadsJoinPickDogsByTheStickAndSteerTheirOwnDogInTheMatch()
+    {
+        PlayerPrefs.SetInt(PlayerPrefsKeys.CONTROLLER_SHARE, 0);
+        Select(SceneLoader.VERSUS_SURVIVAL_SCENE);
+        var pads = Array.ConvertAll(new[] { "Xbox", "Xbox" }, ReInput.ConnectJoystick);
+        Action<Joystick> tap = pad => { pad.SetButton(0, true); Host.Step(); pad.SetButton(0, false); Host.Step(); };
+        PlayerManager pm = null;
+        int loads = 0;
+        SceneManager.sceneLoaded += (s, m) =>
+        {
+            loads++;
+            Scenes.Game(GameManager.GameMode.SPLIT_VS).GAME_END_SCORE = -1;
+            pm = Scenes.Players(2, Scenes.Dog("Doggo"), Scenes.Dog("Rex"));
+        };
+        Host.Step();
+        tap(pads[0]);
+        tap(pads[1]);
+        Assert.Equal("1100", Joined());
+        pads[1].SetAxis(0, 0.5f);
+        Host.Step();
+        Assert.Equal("Doggo", seats[1].getSelectedDoggo().getModelName());
+        pads[1].SetAxis(0, 1);
+        Host.Step();
+        pads[1].SetAxis(0, 0);
+        Assert.Equal("Rex", seats[1].getSelectedDoggo().getModelName());
+        tap(pads[0]);
+        tap(pads[1]);
+        Assert.True(seats[0].isReady() && seats[1].isReady());
+        Host.Run(1.2f);
+        Assert.Equal((1, SceneLoader.VERSUS_SURVIVAL_SCENE), (loads, SceneManager.GetActiveScene().buildIndex));
+
+        Host.Run(3.1f);
+        var dogs = pm.GetPlayers();
+        Assert.Equal(("Doggo(Clone)", "Rex(Clone)"), (dogs[0].name, dogs[1].name));
+        pads[1].SetAxis(1, 1);
+        Host.Run(0.5f);
+        Assert.Equal(-20f, dogs[0].transform.position.z, 3);
+        Assert.True(dogs[1].transform.position.z > -20f + 4);
+    }
+
+    [Fact]
     public void SeatsThreeAndFourFollowTheDevicesAndTheOverlayHidesAfterTenAndAHalfSeconds()
     {
         Select(SceneLoader.CO_OP_SURVIVAL_SCENE);

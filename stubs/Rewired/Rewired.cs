@@ -1,4 +1,4 @@
-// Small working replacement for Rewired (not Rewired's code): four players, keyboard and host-made virtual joysticks, the game's fixed maps, connect/disconnect events.
+// Small working replacement for Rewired (not Rewired's code): four players, keyboard and host-made virtual joysticks (buttons and a stick), the game's fixed maps, connect/disconnect events.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,10 +31,14 @@ namespace Rewired
         internal Joystick(string n, int i) : base(n, i, ControllerType.Joystick) { }
         readonly bool[] b = new bool[20];
         readonly int[] f = new int[20];
+        readonly float[] a = new float[2];
         // Host side. A press counts as "down" in the next frame (Time.frameCount + 1), as Input.GetKeyDown.
         public void SetButton(int index, bool down) { if (down && !b[index]) f[index] = Time.frameCount + 1; b[index] = down; }
-        // Buttons only, no sticks: actions without a button (moves, keyboard-only ones) read 0 on a joystick.
-        internal float Read(int button, bool down) => button >= 0 && b[button] && (!down || f[button] == Time.frameCount) ? 1 : 0;
+        // Host side: axis 0 is the stick's horizontal, axis 1 its vertical.
+        public void SetAxis(int index, float value) => a[index] = Mathf.Clamp(value, -1f, 1f);
+        // Keyboard-only actions (no axis, no button) read 0 on a joystick.
+        internal float Read(int axis, int button, bool down) =>
+            button >= 0 ? (b[button] && (!down || f[button] == Time.frameCount) ? 1 : 0) : down || axis < 0 ? 0 : a[axis];
     }
 
     public static class ReInput
@@ -102,17 +106,17 @@ namespace Rewired
         public float GetAxis(string actionName) => Read(actionName, false);
         public float GetAxisRaw(string actionName) => Read(actionName, false);
 
-        // Action -> keyboard keys (Player One +/-, Player Two +/-), joystick button (-1 = none).
-        static readonly Dictionary<string, (KeyCode?[] k, int b)> A = new Dictionary<string, (KeyCode?[], int)>
+        // Action -> keyboard keys (Player One +/-, Player Two +/-), joystick axis, joystick button (-1 = none).
+        static readonly Dictionary<string, (KeyCode?[] k, int a, int b)> A = new Dictionary<string, (KeyCode?[], int, int)>
         {
-            ["Move Horizontal"] = (new KeyCode?[] { KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow }, -1),
-            ["Move Vertical"] = (new KeyCode?[] { KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow }, -1),
-            ["Select"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, 0),
-            ["Activate"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, 0),
-            ["Back"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, 1),
-            ["Pause"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, 7),
-            ["KeyboardMenuUp"] = (new KeyCode?[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.DownArrow }, -1),
-            ["KeyboardMenuRight"] = (new KeyCode?[] { KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.LeftArrow }, -1),
+            ["Move Horizontal"] = (new KeyCode?[] { KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow }, 0, -1),
+            ["Move Vertical"] = (new KeyCode?[] { KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow }, 1, -1),
+            ["Select"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, 0),
+            ["Activate"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, 0),
+            ["Back"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, 1),
+            ["Pause"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, 7),
+            ["KeyboardMenuUp"] = (new KeyCode?[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.DownArrow }, -1, -1),
+            ["KeyboardMenuRight"] = (new KeyCode?[] { KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.LeftArrow }, -1, -1),
         };
 
         static float K(KeyCode? k, bool down) => k is KeyCode c && (down ? Input.GetKeyDown(c) : Input.GetKey(c)) ? 1 : 0;
@@ -133,7 +137,7 @@ namespace Rewired
                 {
                     var j = controllers.j.Find(x => x.id == m.id);
                     if (j == null) continue;
-                    v = j.Read(d.b, down);
+                    v = j.Read(d.a, d.b, down);
                 }
                 if (Math.Abs(v) > Math.Abs(r)) r = v;
             }
