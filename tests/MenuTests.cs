@@ -199,7 +199,7 @@ public class MenuTests : EngineTest
 
         Host.Run(5.1f);
         Assert.True(IsActive(splash.pressAButton) && !IsActive(splash.sheepSpinner));
-        pad.SetButton(0, true);
+        pad.SetButton(4, true);
         Host.Run(0.4f);
         Assert.Equal(MENU_SCENE, ActiveScene);
     }

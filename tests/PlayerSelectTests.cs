@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -70,6 +71,27 @@ public class PlayerSelectTests : EngineTest
     static JT[] Types(JoystickManager jm) => Array.ConvertAll(new[] { 1, 2, 3, 4 }, jm.getJoystickTypeByPlayer);
     string Joined() => string.Concat(Array.ConvertAll(seats, s => s.isPlayerActive() ? 1 : 0));
 
+    // Seats 1 and 2 ready with ready(); the game scene loads once and its two dogs are returned after the countdown.
+    List<PlayerController> Match(int scene, GameManager.GameMode mode, int teams, Action ready)
+    {
+        PlayerManager pm = null;
+        int loads = 0;
+        SceneManager.sceneLoaded += (s, m) =>
+        {
+            loads++;
+            Scenes.Game(mode).GAME_END_SCORE = -1;
+            pm = Scenes.Players(teams, Scenes.Dog("Doggo"), Scenes.Dog("Rex"));
+        };
+        ready();
+        Assert.True(seats[0].isReady() && seats[1].isReady());
+        Host.Run(1.2f);
+        Assert.Equal((1, scene), (loads, SceneManager.GetActiveScene().buildIndex));
+        Host.Run(3.1f);
+        var dogs = pm.GetPlayers();
+        Assert.Equal(("Doggo(Clone)", "Rex(Clone)"), (dogs[0].name, dogs[1].name));
+        return dogs;
+    }
+
     [Fact]
     public void TheSavedLanguageElseTheSystemLanguagePicksTheLocalizerAndItsFont()
     {
@@ -92,6 +114,7 @@ public class PlayerSelectTests : EngineTest
         Host.Step();
         Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.KEYBOARD, JT.KEYBOARD }, Types(jm));
         Assert.Equal("x1,x2,k1,k2", Shown(im));
+        pad.SetButton(4, true);
         pad.SetButton(0, true);
         Press(KeyCode.Space);
         Assert.Equal("1110", Joined());
@@ -146,6 +169,44 @@ public class PlayerSelectTests : EngineTest
         ReInput.DisconnectJoystick(pads[2]);
         Host.Step();
         Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.PS4, JT.PS4 }, Types(jm));
+    }
+
+    [Fact]
+    public void WhenTheFirstOfTwoSharedPadsLeavesTheSecondPadsHalvesDrivePlayersOneAndTwo()
+    {
+        Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
+        var pads = Array.ConvertAll(new[] { "Xbox", "Xbox" }, ReInput.ConnectJoystick);
+        Host.Step();
+        ReInput.DisconnectJoystick(pads[0]);
+        pads[1].SetButton(4, true);
+        Host.Step();
+        Assert.Equal("1000", Joined());
+        pads[1].SetButton(0, true);
+        Host.Step();
+        Assert.Equal("1100", Joined());
+    }
+
+    [Fact]
+    public void OneSharedPadGivesItsLeftHalfToSeatOneAndItsRightHalfToSeatTwoInTheMatch()
+    {
+        Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
+        var pad = ReInput.ConnectJoystick("Xbox");
+        Action<int> tap = b => { pad.SetButton(b, true); Host.Step(); pad.SetButton(b, false); Host.Step(); };
+        Host.Step();
+        tap(4);
+        Assert.Equal("1000", Joined());
+        tap(0);
+        Assert.Equal("1100", Joined());
+        pad.SetAxis(2, 1);
+        Host.Step();
+        pad.SetAxis(2, 0);
+        Assert.Equal(("Doggo", "Rex"), (seats[0].getSelectedDoggo().getModelName(), seats[1].getSelectedDoggo().getModelName()));
+        var dogs = Match(SceneLoader.CO_OP_SURVIVAL_SCENE, GameManager.GameMode.TIME_TRIAL, 1, () => { tap(4); tap(0); });
+        pad.SetAxis(1, 1);
+        pad.SetAxis(3, -1);
+        Host.Run(0.5f);
+        Assert.True(dogs[0].transform.position.z > -20f + 4);
+        Assert.True(dogs[1].transform.position.z < -20f - 4);
     }
 
     [Fact]
@@ -206,14 +267,6 @@ public class PlayerSelectTests : EngineTest
         Select(SceneLoader.VERSUS_SURVIVAL_SCENE);
         var pads = Array.ConvertAll(new[] { "Xbox", "Xbox" }, ReInput.ConnectJoystick);
         Action<Joystick> tap = pad => { pad.SetButton(0, true); Host.Step(); pad.SetButton(0, false); Host.Step(); };
-        PlayerManager pm = null;
-        int loads = 0;
-        SceneManager.sceneLoaded += (s, m) =>
-        {
-            loads++;
-            Scenes.Game(GameManager.GameMode.SPLIT_VS).GAME_END_SCORE = -1;
-            pm = Scenes.Players(2, Scenes.Dog("Doggo"), Scenes.Dog("Rex"));
-        };
         Host.Step();
         tap(pads[0]);
         tap(pads[1]);
@@ -225,15 +278,7 @@ public class PlayerSelectTests : EngineTest
         Host.Step();
         pads[1].SetAxis(0, 0);
         Assert.Equal("Rex", seats[1].getSelectedDoggo().getModelName());
-        tap(pads[0]);
-        tap(pads[1]);
-        Assert.True(seats[0].isReady() && seats[1].isReady());
-        Host.Run(1.2f);
-        Assert.Equal((1, SceneLoader.VERSUS_SURVIVAL_SCENE), (loads, SceneManager.GetActiveScene().buildIndex));
-
-        Host.Run(3.1f);
-        var dogs = pm.GetPlayers();
-        Assert.Equal(("Doggo(Clone)", "Rex(Clone)"), (dogs[0].name, dogs[1].name));
+        var dogs = Match(SceneLoader.VERSUS_SURVIVAL_SCENE, GameManager.GameMode.SPLIT_VS, 2, () => { tap(pads[0]); tap(pads[1]); });
         pads[1].SetAxis(1, 1);
         Host.Run(0.5f);
         Assert.Equal(-20f, dogs[0].transform.position.z, 3);

@@ -1,4 +1,4 @@
-// Small working replacement for Rewired (not Rewired's code): four players, keyboard and host-made virtual joysticks (buttons and a stick), the game's fixed maps, connect/disconnect events.
+// Small working replacement for Rewired (not Rewired's code): four players, keyboard and host-made virtual joysticks (buttons and two sticks), the game's fixed maps (a pad's two halves for two players), connect/disconnect events.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,10 +31,10 @@ namespace Rewired
         internal Joystick(string n, int i) : base(n, i, ControllerType.Joystick) { }
         readonly bool[] b = new bool[20];
         readonly int[] f = new int[20];
-        readonly float[] a = new float[2];
+        readonly float[] a = new float[4];
         // Host side. A press counts as "down" in the next frame (Time.frameCount + 1), as Input.GetKeyDown.
         public void SetButton(int index, bool down) { if (down && !b[index]) f[index] = Time.frameCount + 1; b[index] = down; }
-        // Host side: axis 0 is the stick's horizontal, axis 1 its vertical.
+        // Host side: axes 0 and 1 are the left stick's horizontal and vertical, axes 2 and 3 the right stick's.
         public void SetAxis(int index, float value) => a[index] = Mathf.Clamp(value, -1f, 1f);
         // Keyboard-only actions (no axis, no button) read 0 on a joystick.
         internal float Read(int axis, int button, bool down) =>
@@ -106,17 +106,18 @@ namespace Rewired
         public float GetAxis(string actionName) => Read(actionName, false);
         public float GetAxisRaw(string actionName) => Read(actionName, false);
 
-        // Action -> keyboard keys (Player One +/-, Player Two +/-), joystick axis, joystick button (-1 = none).
-        static readonly Dictionary<string, (KeyCode?[] k, int a, int b)> A = new Dictionary<string, (KeyCode?[], int, int)>
+        // Action -> keyboard keys (Player One +/-, Player Two +/-), joystick axis (left stick; the right stick's are two higher),
+        // joystick buttons (Player One's half, Player Two's half; null = none).
+        static readonly Dictionary<string, (KeyCode?[] k, int a, int[] b)> A = new Dictionary<string, (KeyCode?[], int, int[])>
         {
-            ["Move Horizontal"] = (new KeyCode?[] { KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow }, 0, -1),
-            ["Move Vertical"] = (new KeyCode?[] { KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow }, 1, -1),
-            ["Select"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, 0),
-            ["Activate"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, 0),
-            ["Back"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, 1),
-            ["Pause"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, 7),
-            ["KeyboardMenuUp"] = (new KeyCode?[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.DownArrow }, -1, -1),
-            ["KeyboardMenuRight"] = (new KeyCode?[] { KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.LeftArrow }, -1, -1),
+            ["Move Horizontal"] = (new KeyCode?[] { KeyCode.D, KeyCode.A, KeyCode.RightArrow, KeyCode.LeftArrow }, 0, null),
+            ["Move Vertical"] = (new KeyCode?[] { KeyCode.W, KeyCode.S, KeyCode.UpArrow, KeyCode.DownArrow }, 1, null),
+            ["Select"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, new[] { 4, 0 }),
+            ["Activate"] = (new KeyCode?[] { KeyCode.Space, null, KeyCode.Return, null }, -1, new[] { 4, 0 }),
+            ["Back"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, new[] { 6, 1 }),
+            ["Pause"] = (new KeyCode?[] { KeyCode.Escape, null, KeyCode.Backspace, null }, -1, new[] { 6, 7 }),
+            ["KeyboardMenuUp"] = (new KeyCode?[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.DownArrow }, -1, null),
+            ["KeyboardMenuRight"] = (new KeyCode?[] { KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.LeftArrow }, -1, null),
         };
 
         static float K(KeyCode? k, bool down) => k is KeyCode c && (down ? Input.GetKeyDown(c) : Input.GetKey(c)) ? 1 : 0;
@@ -137,7 +138,7 @@ namespace Rewired
                 {
                     var j = controllers.j.Find(x => x.id == m.id);
                     if (j == null) continue;
-                    v = j.Read(d.a, d.b, down);
+                    v = j.Read(d.a < 0 ? -1 : d.a + c, d.b == null ? -1 : d.b[c / 2], down);
                 }
                 if (Math.Abs(v) > Math.Abs(r)) r = v;
             }
@@ -151,12 +152,14 @@ namespace Rewired
             public MapHelper maps { get; } = new MapHelper();
             public IEnumerable<Joystick> Joysticks => j.ToArray();
 
-            // The keyboard needs no assignment: it counts as held wherever its map is loaded.
+            // The keyboard needs no assignment: it counts as held wherever its map is loaded. A joystick brings the
+            // player's default map: players 1 and 3 take the pad's "Player One" half, players 2 and 4 its "Player Two" half.
             public void AddController(Controller controller, bool removeFromOtherPlayers)
             {
                 if (!(controller is Joystick x) || !ReInput.J.Contains(x)) return;
                 if (removeFromOtherPlayers) foreach (var p in ReInput.P) if (p.controllers != this) p.controllers.j.Remove(x);
                 if (!j.Contains(x)) j.Add(x);
+                maps.LoadMap(ControllerType.Joystick, x.id, Array.FindIndex(ReInput.P, p => p.controllers == this) % 2 == 0 ? "Player One" : "Player Two", "Default", true);
             }
             public void RemoveController(ControllerType controllerType, int controllerId)
             {
