@@ -58,6 +58,7 @@ public class JoystickDependentImage : MonoBehaviour
         {
             // Falling back to the normal sprite when the four-controller mode ends.
             updateJoystickType(type);
+            isHackyOverriden = false;
 
         }
     }

@@ -71,6 +71,16 @@ public class JoystickManager : MonoBehaviour {
         setControllerShare(Convert.ToBoolean(PlayerPrefs.GetInt(PlayerPrefsKeys.CONTROLLER_SHARE, 1)));
     }
 
+    /// <summary>
+    /// The Rewired events are static, so the callbacks are removed when the scene ends.
+    /// </summary>
+    void OnDestroy()
+    {
+        ReInput.ControllerConnectedEvent -= OnControllerConnected;
+        ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
+        ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
+    }
+
     public JoystickType getJoystickTypeByPlayer(int playerId) {
         // Takes a 1-based player id; 0 or anything above 4 is out of range.
         return playerJoys[playerId - 1];
@@ -164,11 +174,11 @@ public class JoystickManager : MonoBehaviour {
             PopulatePlayerJoys(i + 1);
         }
 
-        // With four or more joysticks every player gets its own, replacing the shared setup. This
-        // assumes no more than four, since _players has only four slots.
+        // With four or more joysticks every player gets its own, replacing the shared setup. Only
+        // the first four are assigned, since _players has only four slots.
         if (ReInput.controllers.joystickCount >= 4) {
             allFourControllers = true;
-            for (int i = 0; i < ReInput.controllers.joystickCount; i++) {
+            for (int i = 0; i < Math.Min(ReInput.controllers.joystickCount, _players.Length); i++) {
                 _players[i].controllers.AddController(ReInput.controllers.GetJoystick(i), true);
                 _players[i].controllers.maps.LoadMap(ControllerType.Joystick, i, "Player One", "Default", true);
                 _players[i].controllers.maps.LoadMap(ControllerType.Joystick, i, "Player Two", "Default", true);
@@ -207,11 +217,13 @@ public class JoystickManager : MonoBehaviour {
             }
 
             // When both pairs have pads and the first one goes, the joystick at id + 1 moves into
-            // slots 0 and 1, which take on the type stored for slot 2.
+            // slots 0 and 1, which take on the type stored for slot 2, and players 3 and 4 get the
+            // keyboard back.
             if (isController(playerJoys[0]) && isController(playerJoys[2]) && i == 0) {
                 JoystickType type = playerJoys[2];
                 _players[i].controllers.AddController(ReInput.controllers.GetJoystick(idx + 1), true);
                 _players[i + 1].controllers.AddController(ReInput.controllers.GetJoystick(idx + 1), false);
+                removeJoystick(idx + 1);
                 playerJoys[0] = type;
                 playerJoys[1] = type;
             }
@@ -288,8 +300,8 @@ public class JoystickManager : MonoBehaviour {
         _players[i].controllers.RemoveController(ControllerType.Joystick, id);
         _players[i + 1].controllers.RemoveController(ControllerType.Joystick, id);
 
-        _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 0, "Player One", "Default");
-        _players[i + 1].controllers.maps.RemoveMap(ControllerType.Joystick, 0, "Player Two", "Default");
+        _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, id, "Player One", "Default");
+        _players[i + 1].controllers.maps.RemoveMap(ControllerType.Joystick, id, "Player Two", "Default");
 
         _players[i].controllers.maps.LoadMap(ControllerType.Keyboard, 0, "Player One", "Default", true);
         _players[i + 1].controllers.maps.LoadMap(ControllerType.Keyboard, 0, "Player Two", "Default", true);
@@ -344,8 +356,8 @@ public class JoystickManager : MonoBehaviour {
             _players[i].controllers.RemoveController(ControllerType.Joystick, 3);
         }
 
-        // Assumes no more than four joysticks, since _players has only four slots.
-        for (int i = 0; i < ReInput.controllers.joystickCount; i++) {
+        // Only the first four joysticks are assigned, since _players has only four slots.
+        for (int i = 0; i < Math.Min(ReInput.controllers.joystickCount, _players.Length); i++) {
             _players[i].controllers.AddController(ReInput.controllers.GetJoystick(i), true);
             _players[i].controllers.maps.LoadMap(ControllerType.Joystick, i, "Player One", "Default", true);
             _players[i].controllers.maps.LoadMap(ControllerType.Joystick, i, "Player Two", "Default", true);

@@ -17,6 +17,7 @@ public class ModalFadeOutController : MonoBehaviour
     Image fadeImage;
     HashSet<GameManager.State> activeStates = new HashSet<GameManager.State>();
     bool forceFading = false;
+    bool endFadeStarted = false;
     private PostProcessingProfile post;
 
     // Use this for initialization
@@ -84,10 +85,11 @@ public class ModalFadeOutController : MonoBehaviour
         // fade out effect at end of round
         if (currentState == GameManager.State.ENDING && !DOTween.IsTweening(fadeImage))
         {
-            // An aperture of exactly 0.1 acts as the signal that the end-of-round fade has not
-            // started yet; once the tween moves it off 0.1, this block does not restart.
-            if (post.depthOfField.settings.aperture == 0.1f)
+            // The end-of-round fade starts once, from an aperture of 0.1; its tween ends on 0.1
+            // again, so a flag keeps it from restarting.
+            if (post.depthOfField.settings.aperture == 0.1f && !endFadeStarted)
             {
+                endFadeStarted = true;
                 float fadeOutTime = 1;
                 fadeImage.color = new Color(0, 0, 0, 0);
                 fadeImage.DOColor(new Color(0, 0, 0, targetAlpha), fadeOutTime);

@@ -57,6 +57,12 @@ public class QuadPlayerSelectScreenManager : MonoBehaviour {
         }
     }
 
+    // The Rewired events are static, so the callbacks are removed when the scene ends.
+    void OnDestroy() {
+        ReInput.ControllerConnectedEvent -= setJoystickDisabledControllers;
+        ReInput.ControllerDisconnectedEvent -= setJoystickDisabledControllers;
+    }
+
     /// <summary>
     /// Player numbers here are 1-based, so player 3 maps to controllers[2] and player 4 to
     /// controllers[3]. The enabled flag is checked first so that enable and disable only run on a
@@ -98,7 +104,7 @@ public class QuadPlayerSelectScreenManager : MonoBehaviour {
         }
         if (_howToPlayImage != null)
         {
-            _howToPlayImage.GetComponent<UnityEngine.UI.Image>().DOColor(new Color(255, 255, 255, 0), fade);
+            _howToPlayImage.GetComponent<UnityEngine.UI.Image>().DOColor(new Color(1, 1, 1, 0), fade);
         }
         // Keeps counting from the same total, so this waits for the fade to end: 10 + 0.5 = 10.5
         // seconds in total.

@@ -172,18 +172,40 @@ public class PlayerSelectTests : EngineTest
     }
 
     [Fact]
-    public void WhenTheFirstOfTwoSharedPadsLeavesTheSecondPadsHalvesDrivePlayersOneAndTwo()
+    public void WhenTheFirstOfTwoSharedPadsLeavesTheSecondPadsHalvesDrivePlayersOneAndTwoAndTheKeyboardThreeAndFour()
     {
-        Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
         var pads = Array.ConvertAll(new[] { "Xbox", "Xbox" }, ReInput.ConnectJoystick);
         Host.Step();
         ReInput.DisconnectJoystick(pads[0]);
+        Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.KEYBOARD, JT.KEYBOARD }, Types(jm));
         pads[1].SetButton(4, true);
         Host.Step();
         Assert.Equal("1000", Joined());
         pads[1].SetButton(0, true);
         Host.Step();
         Assert.Equal("1100", Joined());
+    }
+
+    [Fact]
+    public void PadsPastTheFourthGetNoPlayerWithSharingOnOrOff()
+    {
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
+        Array.ConvertAll(new[] { "Xbox", "Xbox", "Xbox", "Xbox", "Sony DualShock 4" }, ReInput.ConnectJoystick);
+        jm.setControllerShare(false);
+        Assert.Empty(Debug.log.FindAll(l => l.Contains("Exception")));
+        Assert.Equal(new[] { JT.XBOX, JT.XBOX, JT.XBOX, JT.XBOX }, Types(jm));
+    }
+
+    [Fact]
+    public void APadPluggedAfterTheSelectSceneIsLeftReachesNoneOfItsManagers()
+    {
+        var jm = Select(SceneLoader.CO_OP_SURVIVAL_SCENE);
+        SceneManager.LoadScene(SceneLoader.MENU_SCENE);
+        Host.Step();
+        ReInput.ConnectJoystick("Xbox");
+        Assert.Equal(new[] { JT.KEYBOARD, JT.KEYBOARD, JT.DISABLED, JT.DISABLED }, Types(jm));
+        Assert.False(seats[2].joystickEnabled);
     }
 
     [Fact]
