@@ -62,13 +62,13 @@ public class FallingObject : MonoBehaviour
         if (collision.gameObject.CompareTag("Player"))
         {
             collision.gameObject.GetComponent<PlayerController>().Stun(3);
-            // Turns off the collider after hitting a player, so no second collision is handled
-            // before the object is destroyed.
-            GetComponent<BoxCollider>().enabled = false;
         } else
         {
             Spawn();
         }
+        // Turns off the collider after the first hit, so no second collision is handled before
+        // the object is destroyed.
+        GetComponent<BoxCollider>().enabled = false;
         
         // Runs on every collision, whatever was hit.
         Explode();

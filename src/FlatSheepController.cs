@@ -34,7 +34,7 @@ public class FlatSheepController : MonoBehaviour
 	 		// The sheep is parented to the boulder so it rolls with it. Its "up" then points out
 	 		// from the boulder's centre.
 	 		transform.parent = other.transform;
-	 		transform.rotation = Quaternion.FromToRotation(transform.up, transform.position - other.transform.position);
+	 		transform.rotation = Quaternion.FromToRotation(transform.up, transform.position - other.transform.position) * transform.rotation;
 	 		SnapToSurface(other.transform);
 	 		// The collider is turned off so this cannot trigger again or push the boulder.
 	 		GetComponent<BoxCollider>().enabled = false;

@@ -101,6 +101,7 @@ public class FlockManager : MonoBehaviour {
             Attractor attractor = attractors[i];
             if(attractor.GetRemainingDuration() <= 0) {
                 attractors.Remove(attractor);
+                i--;
             }
         }
 

@@ -167,9 +167,9 @@ public class FootballCart : MonoBehaviour
         mySequence.Append(transform.DOMoveX(transform.position.x, 7f));
         mySequence.AppendCallback(() => stopWheelsSpinning());
         mySequence.Append(transform.DOLocalRotate(new Vector3(10f, originalRotation.y, originalRotation.z), 0.4f));
-        // At 14 seconds the catchment volume turns back on and the wheels stop spinning. This is
-        // before the cart has fully returned and tilted back.
-        mySequence.InsertCallback(14f, () => resetActive());
+        // Once the cart has returned and tilted back, the catchment volume turns back on and the
+        // wheels stop spinning.
+        mySequence.AppendCallback(() => resetActive());
 
         Vector3 gate1Rotation;
         Vector3 gate2Rotation;

@@ -29,9 +29,8 @@ public class PrefabSprinkler : MonoBehaviour
 			if (type == Type.CIRCLE_EDGE)
 			{
 				pos = RandomCircle(centerPos, radius, ang);
-                // The step is in whole degrees because of integer division, so 7 objects step by
-                // 51° and leave a gap of 3° at the end.
-                ang += 360 / numObjects;
+                // The objects are spread evenly round the whole circle.
+                ang += 360f / numObjects;
 			}
 			else if (type == Type.CIRCLE_VOLUME)
 			{
@@ -55,8 +54,8 @@ public class PrefabSprinkler : MonoBehaviour
 	{
 		Vector3 pos;
 		pos.x = center.x + radius * Mathf.Sin(ang * Mathf.Deg2Rad);
-		// Points on the circle edge are placed at y = 0, not at the height of the centre.
-		pos.y = 0;
+		// Points on the circle edge are placed at the height of the centre.
+		pos.y = center.y;
 		pos.z = center.z + radius * Mathf.Cos(ang * Mathf.Deg2Rad);
 		// Return the new vector3 position value
 		return pos;

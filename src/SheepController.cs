@@ -271,7 +271,7 @@ public class SheepController : MonoBehaviour
             if (v_neighborDirections != Vector2.zero)
                 movement += v_neighborDirections;
             // Deeper rebound chains give a weaker bounce: depth 2 gives shrink 2 and a 80 push,
-            // depth 6 gives shrink 3 and about 53.
+            // depth 5 gives shrink 2.75 and about 58.
             float shrink = 2 + (reboundDepth - 2) / 4f;
             v_neighborDirections = bounceDir * bounceDecay.value * (160 / shrink);
             if (v_neighborDirections != Vector2.zero)
@@ -432,7 +432,7 @@ public class SheepController : MonoBehaviour
     
     
     // Calculate flocking position from other sheep
-    private Vector3 SheepPositionFlock()
+    private Vector2 SheepPositionFlock()
     {
         Vector3 averagePosition = new Vector3(0, 0, 0);
         Vector3 flockingPosition = new Vector3(0, 0, 0);
@@ -463,7 +463,7 @@ public class SheepController : MonoBehaviour
         {
             averagePosition += ((Vector3)(flockingPosition / sheepInRange));
         }
-        return averagePosition.normalized;
+        return new Vector2(averagePosition.x, averagePosition.z).normalized;
     }
 
     private Vector2 AttractorFlock()
@@ -562,8 +562,8 @@ public class SheepController : MonoBehaviour
                     if (hit.collider.CompareTag("sheep"))
                     {
                         int otherdepth = hit.collider.gameObject.GetComponent<SheepController>().reboundDepth;
-                        // Max means the depth after hitting a sheep is always at least 5.
-                        reboundDepth = Mathf.Max(otherdepth + 1, 5);
+                        // Counts the chain of bouncing sheep, up to 5.
+                        reboundDepth = Mathf.Min(otherdepth + 1, 5);
                     }
                     else
                     {
@@ -656,7 +656,7 @@ public class SheepController : MonoBehaviour
     public void GoWolf()
     {
         // The tween loops forever and the controller is disabled, so the sheep no longer flocks.
-        transform.DORotate(new Vector3(transform.position.x, transform.position.y + 180, transform.position.z), 1.0f).SetLoops(-1);
+        transform.DORotate(transform.rotation.eulerAngles + new Vector3(0, 180, 0), 1.0f).SetLoops(-1);
         enabled = false;
     }
 }

@@ -78,8 +78,8 @@ public class Spawner : MonoBehaviour
 			}
 		}
 		
-		// Should never happen.
-		return null;
+		// A roll of 1, or a table that rounding leaves just short of 1, takes the last item.
+		return items[items.Length - 1];
 	}
 	
 	/**

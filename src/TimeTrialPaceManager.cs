@@ -40,8 +40,8 @@ public class TimeTrialPaceManager : MonoBehaviour
             anvilSpawner.probabilityCurve.MoveKey(0, new Keyframe(
                 anvilSpawner.probabilityCurve.keys[0].time,
                 Mathf.Max(anvilSpawner.probabilityCurve.keys[0].value - 0.2f, 1),
-                keyframe.inTangent,
-                keyframe.outTangent));
+                anvilSpawner.probabilityCurve.keys[0].inTangent,
+                anvilSpawner.probabilityCurve.keys[0].outTangent));
             
             anvilSpawner.probabilityCurve.MoveKey(1, new Keyframe(
                 keyframe.time,

@@ -128,7 +128,15 @@ public class FlockTests : EngineTest
         Put(-1.5f, 0);
         Host.Step();
         Assert.True(S(0).bounceDecay.isRunning);
-        Assert.Equal(5, S(0).reboundDepth);
+        Assert.Equal(1, S(0).reboundDepth);
+    }
+
+    [Fact]
+    public void SameTeamNeighboursAheadOrBehindInDepthDrawTheSheepAlongDepth()
+    {
+        Playing(0, 0, 0, 3);
+        Host.Step();
+        Assert.True(S(0).direction.y > 0.1f && S(1).direction.y < 0);
     }
 
     [Fact]
@@ -161,10 +169,12 @@ public class FlockTests : EngineTest
         Assert.Equal(3, seen.Count);
         Assert.Same(S(2), f.GetClosest(new Vector3(9, 0, 0)));
         var q = S(0).transform.rotation;
+        S(0).transform.position = new Vector3(20, 0, 30);
         S(0).GoWolf();
         Host.Run(0.5f);
         Assert.False(S(0).enabled);
         Assert.NotEqual(q, S(0).transform.rotation);
+        Assert.True(S(0).transform.up.y > 0.999f);
         Object.Destroy(f.flock[2]);
         Object.Destroy(f.flock[0]);
         Host.Step();

@@ -89,9 +89,8 @@ public class FootballTests : EngineTest
         Assert.Equal("Untagged", cart.middleBlocker.tag);
         Assert.Equal(0, cart.gates[0].transform.rotation.eulerAngles.y, 1);
         Assert.False(catchment.activeSelf);
-        Host.Run(2.2f);
+        Host.Run(3.6f);
         Assert.True(catchment.activeSelf);
-        Host.Run(1.4f);
         Assert.Equal(30, cart.transform.position.x, 2);
         Assert.Empty(Debug.log.FindAll(l => l.Contains("Exception")));
     }
@@ -110,7 +109,7 @@ public class FootballTests : EngineTest
         Host.Run(7.9f);
         Assert.Equal(55, cart.transform.position.x, 1);
         Assert.True(f.transform.position.x < 30);
-        Host.Run(7.2f);
+        Host.Run(7.6f);
         Assert.Equal(4, Score(0));
         Assert.False(fm.flock[3]);
         Assert.True(Seat(1).activeSelf);

@@ -133,7 +133,7 @@ public class SceneryTests : EngineTest
     {
         Make<RandomSeed>("Seed").seed = 7;
         var edge = Sprinkle(PrefabSprinkler.Type.CIRCLE_EDGE);
-        for (int i = 0; i < 4; i++) Near(new Vector3(10 + 5 * MathF.Sin(i * MathF.PI / 2), 0, 5 * MathF.Cos(i * MathF.PI / 2)), edge[i].position);
+        for (int i = 0; i < 4; i++) Near(new Vector3(10 + 5 * MathF.Sin(i * MathF.PI / 2), 2, 5 * MathF.Cos(i * MathF.PI / 2)), edge[i].position);
         Assert.True(edge[0].localScale == Vector3.one * 2);
         var disc = Sprinkle(PrefabSprinkler.Type.CIRCLE_VOLUME);
         Assert.All(disc, t => Assert.True(t.position.y == 2 && Vector3.Distance(t.position, new Vector3(10, 2, 0)) <= 5));
