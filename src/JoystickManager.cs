@@ -424,6 +424,7 @@ public class JoystickManager : MonoBehaviour {
 
         for (int i = 0; i < _players.Length; i++) {
             _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 0, "Player One", "Default");
+            _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 0, "Player Two", "Default");
             _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 1, "Player Two", "Default");
             _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 2, "Player Two", "Default");
             _players[i].controllers.maps.RemoveMap(ControllerType.Joystick, 3, "Player Two", "Default");

@@ -143,6 +143,14 @@ public class PlayerSelectTests : EngineTest
         pad.SetButton(0, true);
         Press(KeyCode.Return);
         Assert.Equal("1010", Joined());
+
+        // Sharing back on: the pad's right half is player two's alone again.
+        pad.SetButton(0, false);
+        jm.setControllerShare(true);
+        Host.Step();
+        pad.SetButton(0, true);
+        Host.Step();
+        Assert.Equal((false, true), (seats[0].isReady(), seats[1].isPlayerActive()));
     }
 
     [Fact]
