@@ -3,7 +3,7 @@ using UnityEngine;
 public class GameOverMenuOptionSelector : OptionSelector
 {
     private UIController _uiController;
-    private GameManager _gameManger;
+    private GameManager _gameManager;
 
     public GameOverMenuOptionSelector()
     {
@@ -12,7 +12,7 @@ public class GameOverMenuOptionSelector : OptionSelector
     
     void Start()
     {
-        _gameManger = GameObject.Find("GameManager").GetComponent<GameManager>();
+        _gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
         _uiController = GetComponent<UIController>();
         base.Start();
     }
@@ -32,10 +32,10 @@ public class GameOverMenuOptionSelector : OptionSelector
         // Options are matched by GameObject name.
         if (options[currentSelectedIndex].name == "RestartBackground")
         {
-            _gameManger.Reload();
+            _gameManager.Reload();
         }
         else if (options[currentSelectedIndex].name == "MenuBackground") {
-            _gameManger.BackToMenu();
+            _gameManager.BackToMenu();
         }
     }
 

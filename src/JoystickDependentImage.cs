@@ -75,22 +75,22 @@ public class JoystickDependentImage : MonoBehaviour
 
         // Index 0 picks the team-one sprite and 1 the team-two sprite in each per-controller
         // array, so each array needs at least two entries.
-        int playerNumberString = 0; //player 0 is team 1, 1 is team 2
+        int spriteIndex = 0; //player 0 is team 1, 1 is team 2
         if (_joystickManager.playerCategories[playerNum - 1] == "Player Two") {
-             playerNumberString = 1;
+             spriteIndex = 1;
         }
 
         if (type == JoystickManager.JoystickType.XBOX)
         {
-            finalImage = xboxSprite[playerNumberString];
+            finalImage = xboxSprite[spriteIndex];
         }
         else if (type == JoystickManager.JoystickType.PS4)
         {
-            finalImage = ps4Sprite[playerNumberString];
+            finalImage = ps4Sprite[spriteIndex];
         }
         else if (type == JoystickManager.JoystickType.KEYBOARD)
         {
-            finalImage = keyboardSprite[playerNumberString];
+            finalImage = keyboardSprite[spriteIndex];
         }
         else if (type == JoystickManager.JoystickType.DISABLED)
         {

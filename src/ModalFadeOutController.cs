@@ -13,7 +13,7 @@ public class ModalFadeOutController : MonoBehaviour
     /// Resting overlay opacity, 185 of 255, about 73% black.
     /// </summary>
     float targetAlpha = 185f / 255;
-    GameManager egm;
+    GameManager gameManager;
     Image fadeImage;
     HashSet<GameManager.State> activeStates = new HashSet<GameManager.State>();
     bool forceFading = false;
@@ -23,7 +23,7 @@ public class ModalFadeOutController : MonoBehaviour
     // Use this for initialization
     public void Start()
     {
-        egm = GameObject.Find("GameManager").GetComponent<GameManager>();
+        gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
         fadeImage = GetComponent<Image>();
 
         activeStates.Add(GameManager.State.START);
@@ -47,7 +47,7 @@ public class ModalFadeOutController : MonoBehaviour
             return;
         }
 
-        var currentState = egm.GetGameState();
+        var currentState = gameManager.GetGameState();
 
         // During countdown the overlay eases from 200/255 to 100/255 over 10 s while aperture
         // opens from 0.1 to 10 in 9 s, slowly sharpening the scene.

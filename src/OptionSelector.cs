@@ -31,42 +31,40 @@ public class OptionSelector : MonoBehaviour
     protected void Update()
     {
         remainingRepeatCooldown -= Time.deltaTime;
-        // The names look swapped, but it is the value that counts: verticalAxis holds left/right
-        // input and horizontalAxis holds up/down.
-        var verticalAxis = rewiredPlayers[0].GetAxisRaw("Move Horizontal");
+        var horizontalAxis = rewiredPlayers[0].GetAxisRaw("Move Horizontal");
         // Falls back through player 0, player 2 and keyboard actions, and takes the first reading
         // outside the 0.1 dead zone.
+        if (Mathf.Abs(horizontalAxis) < 0.1f)
+        {
+            horizontalAxis = rewiredPlayers[2].GetAxisRaw("Move Horizontal");
+        }
+        if (Mathf.Abs(horizontalAxis) < 0.1f)
+        {
+            horizontalAxis = rewiredPlayers[2].GetAxisRaw("KeyboardMenuRight");
+        }
+        var verticalAxis = rewiredPlayers[0].GetAxisRaw("Move Vertical");
         if (Mathf.Abs(verticalAxis) < 0.1f)
         {
-            verticalAxis = rewiredPlayers[2].GetAxisRaw("Move Horizontal");
+            verticalAxis = rewiredPlayers[2].GetAxisRaw("Move Vertical");
         }
         if (Mathf.Abs(verticalAxis) < 0.1f)
         {
-            verticalAxis = rewiredPlayers[2].GetAxisRaw("KeyboardMenuRight");
+            verticalAxis = rewiredPlayers[0].GetAxisRaw("KeyboardMenuUp");
         }
-        var horizontalAxis = rewiredPlayers[0].GetAxisRaw("Move Vertical");
-        if (Mathf.Abs(horizontalAxis) < 0.1f)
+        if (Mathf.Abs(verticalAxis) < 0.1f)
         {
-            horizontalAxis = rewiredPlayers[2].GetAxisRaw("Move Vertical");
-        }
-        if (Mathf.Abs(horizontalAxis) < 0.1f)
-        {
-            horizontalAxis = rewiredPlayers[0].GetAxisRaw("KeyboardMenuUp");
-        }
-        if (Mathf.Abs(horizontalAxis) < 0.1f)
-        {
-            horizontalAxis = rewiredPlayers[2].GetAxisRaw("KeyboardMenuUp");
+            verticalAxis = rewiredPlayers[2].GetAxisRaw("KeyboardMenuUp");
         }
         // Releasing the stick clears the repeat lock, so tapping repeatedly moves every time.
-        if(Mathf.Abs(horizontalAxis) < 0.1f) {
+        if(Mathf.Abs(verticalAxis) < 0.1f) {
             prevDir = 0;
             remainingRepeatCooldown = 0;
         }
         // Up moves the selection toward index 0 only when it beats the left/right deflection, so
         // diagonals do not move both ways at once.
-        if (horizontalAxis > 0.1 && currentSelectedIndex > 0)
+        if (verticalAxis > 0.1 && currentSelectedIndex > 0)
         {
-            if (Mathf.Abs(horizontalAxis)> Mathf.Abs(verticalAxis)) {
+            if (Mathf.Abs(verticalAxis)> Mathf.Abs(horizontalAxis)) {
                 // The same direction repeats only after the 0.5 s cooldown set in ChangeSelected;
                 // the early return also skips Horizontal and Select for this frame.
                 if(prevDir == -1 && remainingRepeatCooldown > 0) {
@@ -78,14 +76,14 @@ public class OptionSelector : MonoBehaviour
         }
 
         // A larger 0.6 threshold for left/right than the 0.1 used for list movement.
-        if (verticalAxis > 0.6f)
+        if (horizontalAxis > 0.6f)
         {
             Horizontal(1);
         }
      
-        if (horizontalAxis < -0.1 && currentSelectedIndex < options.Length - 1)
+        if (verticalAxis < -0.1 && currentSelectedIndex < options.Length - 1)
         {   
-            if (Mathf.Abs(horizontalAxis)> Mathf.Abs(verticalAxis)) {
+            if (Mathf.Abs(verticalAxis)> Mathf.Abs(horizontalAxis)) {
                 if(prevDir == 1 && remainingRepeatCooldown > 0) {
                     return;
                 }
@@ -94,7 +92,7 @@ public class OptionSelector : MonoBehaviour
            }
         }
 
-        if (verticalAxis < -0.6)
+        if (horizontalAxis < -0.6)
         {
             Horizontal(-1);
         }

@@ -7,12 +7,12 @@ public class PauseMenuOptionSelector : OptionSelector
 {
 
     private UIController _uiController;
-    private GameManager _gameManger;
+    private GameManager _gameManager;
 
     // Use this for initialization
     void Start()
     {
-        _gameManger = GameObject.Find("GameManager").GetComponent<GameManager>();
+        _gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
         _uiController = GetComponent<UIController>();
         base.Start();
     }
@@ -39,15 +39,15 @@ public class PauseMenuOptionSelector : OptionSelector
         // breaks them.
         if (options[currentSelectedIndex].name == "ResumeBackground")
         {
-            _gameManger.TogglePause();
+            _gameManager.TogglePause();
         }
         else if (options[currentSelectedIndex].name == "RestartBackground")
         {
-            _gameManger.Reload();
+            _gameManager.Reload();
         }
         else if (options[currentSelectedIndex].name == "MenuBackground")
         {
-            _gameManger.BackToMenu();
+            _gameManager.BackToMenu();
         }
     }
 }

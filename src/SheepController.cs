@@ -41,7 +41,7 @@ public class SheepController : MonoBehaviour
         if (markedForDeath) return null;
         markedForDeath = true;
         GameObject left = remains != null ? Instantiate(remains, transform.position, transform.rotation) : null;
-        if (egm.getGameMode() != GameManager.GameMode.FOOTBALL)
+        if (gameManager.getGameMode() != GameManager.GameMode.FOOTBALL)
         {
             team.scoreController.DecrementScore();
         }
@@ -64,7 +64,7 @@ public class SheepController : MonoBehaviour
     public Vector2 reboundDir;
     private Vector3 randomWalkDestination;
 
-    private GameManager egm;
+    private GameManager gameManager;
 
     public Countdown bounceDecay;
     private Countdown reboundDecay;
@@ -102,7 +102,7 @@ public class SheepController : MonoBehaviour
         minSpeed = speed + UnityEngine.Random.Range(-0.5F, 0.5F);
 
         attractParticles = transform.Find("AttractParticles").GetComponent<ParticleSystem>();
-        egm = GameObject.Find("GameManager").GetComponent<GameManager>();
+        gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
 
         // The second capsule collider gets a random radius; the order of GetComponents decides
         // which collider that is, so keep the collider order on the prefab.
@@ -110,7 +110,7 @@ public class SheepController : MonoBehaviour
 
         SetSpeed(minSpeed);
 
-        if (egm.getGameMode() == GameManager.GameMode.ENDLESS || egm.getGameMode() == GameManager.GameMode.TIME_TRIAL || egm.getGameMode() == GameManager.GameMode.FOOTBALL)
+        if (gameManager.getGameMode() == GameManager.GameMode.ENDLESS || gameManager.getGameMode() == GameManager.GameMode.TIME_TRIAL || gameManager.getGameMode() == GameManager.GameMode.FOOTBALL)
         {
             var shadowBlobChildren = transform.Find("ShadowBlob");
             shadowBlobChildren.GetChild(0).gameObject.SetActive(false);
@@ -133,7 +133,7 @@ public class SheepController : MonoBehaviour
     void Update()
     {
 
-        if (egm != null && egm.GetGameState() != GameManager.State.PLAYING) return;
+        if (gameManager != null && gameManager.GetGameState() != GameManager.State.PLAYING) return;
 
         animator.SetFloat("Speed", speed);
 
@@ -187,7 +187,7 @@ public class SheepController : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (egm != null && egm.GetGameState() != GameManager.State.PLAYING) return;
+        if (gameManager != null && gameManager.GetGameState() != GameManager.State.PLAYING) return;
 
         if (inGrassZone && GetSpookedNormalized() <= 0.05f && flockManager.GetAttractors().Count == 0)
         {
@@ -221,7 +221,7 @@ public class SheepController : MonoBehaviour
             for (int i = 0; i < players.Count; ++i)
             {
                 PlayerController pc = players[i];
-                if (pc.IsStunned() && egm.getGameMode() == GameManager.GameMode.FOOTBALL) continue;
+                if (pc.IsStunned() && gameManager.getGameMode() == GameManager.GameMode.FOOTBALL) continue;
                 Tuple<Vector2, float> playerDirectionData = PlayerDirectionFlock(pc);
                 Vector2 playerApplyDirection = playerDirectionData.First;
                 if (playerDirectionData.First != Vector2.zero)
@@ -361,7 +361,7 @@ public class SheepController : MonoBehaviour
         Vector3 diff = transform.position - player.transform.Find("SheepRelativePosition").transform.position;
         Vector2 playerDirection2D = new Vector2(diff.x, diff.z);
         Vector2 playerDirectionVector;
-        if(egm.gameMode == GameManager.GameMode.FOOTBALL)
+        if(gameManager.gameMode == GameManager.GameMode.FOOTBALL)
         {
             // The escape heading mixes the away-from-player vector with the current heading, 2:1
             // in football and 3:1 otherwise.
@@ -541,7 +541,7 @@ public class SheepController : MonoBehaviour
 
         RaycastHit hit;
         float playerCollisionDetectDist = 2f;
-        if(egm.gameMode == GameManager.GameMode.FOOTBALL)
+        if(gameManager.gameMode == GameManager.GameMode.FOOTBALL)
         {
             playerCollisionDetectDist = 1.4f;
         }
