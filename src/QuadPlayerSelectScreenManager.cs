@@ -143,7 +143,7 @@ public class QuadPlayerSelectScreenManager : MonoBehaviour {
         }
 
         //If there's 4 controllers, don't allow P4's controller to detach while p3's is attached
-        if (((_joystickManager.getJoystickTypeByPlayer(4) == default(JoystickManager.JoystickType)) ||
+        if (((_joystickManager.getJoystickTypeByPlayer(4) == JoystickManager.JoystickType.PS4) ||
             (_joystickManager.getJoystickTypeByPlayer(4) == JoystickManager.JoystickType.XBOX)))
         {
             //Yes; If P3 if left
