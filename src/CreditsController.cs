@@ -15,11 +15,6 @@ public class CreditsController : OptionSelector
     public List<GameObject> pages;
     private int page;
 
-    public CreditsController()
-    {
-        
-    }
-
     private void Start()
     {
         base.Start();   

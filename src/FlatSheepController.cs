@@ -15,7 +15,7 @@ public class FlatSheepController : MonoBehaviour
 		Vector3 direction = other.transform.position - transform.position;
 		// The ray starts at this sheep and points toward the boulder's centre, reaching at most 2
 		// units.
-		RaycastHit[] hits = Physics.RaycastAll(new Vector3(transform.position.x, transform.position.y, transform.position.z), direction, 2); 
+		RaycastHit[] hits = Physics.RaycastAll(transform.position, direction, 2); 
 		foreach (RaycastHit hit in hits) {
 			if (hit.collider.gameObject.tag == "boulder") {
 				// Moves back along the unnormalised direction, so the offset grows with distance:
@@ -30,7 +30,6 @@ public class FlatSheepController : MonoBehaviour
 	{
 	 	if (other.gameObject.CompareTag("boulder")) {
 	 		GetComponent<MeshFilter>().mesh = rolledMesh.GetComponent<MeshFilter>().sharedMesh;
-	 		Vector3 direction = new Vector3(transform.forward.x, transform.forward.y, transform.forward.z);
 	 		// The sheep is parented to the boulder so it rolls with it. Its "up" then points out
 	 		// from the boulder's centre.
 	 		transform.parent = other.transform;

@@ -5,11 +5,6 @@ public class GameOverMenuOptionSelector : OptionSelector
     private UIController _uiController;
     private GameManager _gameManager;
 
-    public GameOverMenuOptionSelector()
-    {
-        
-    }
-    
     void Start()
     {
         _gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();

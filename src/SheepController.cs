@@ -92,8 +92,7 @@ public class SheepController : MonoBehaviour
 
         randomWalkState = false;
 
-        var te = UnityEngine.Random.insideUnitCircle;
-        direction = new Vector2(te.x, te.y);
+        direction = UnityEngine.Random.insideUnitCircle;
 
         nearestNeighbors = flockManager.getNearestNeighbors(flockID);
 
@@ -306,7 +305,7 @@ public class SheepController : MonoBehaviour
             // direction.
             if (movement != Vector2.zero)
             {
-                direction = new Vector2(movement.x, movement.y);
+                direction = movement;
             }
             randomWalkDuration = 0.0F;
             randomWalkDestination = new Vector3(0, 0, 0);
@@ -424,7 +423,7 @@ public class SheepController : MonoBehaviour
         }
         if (sheepInRange > 0)
         {
-            averageDirection += (Vector2)(flockingDirection / sheepInRange);
+            averageDirection += flockingDirection / sheepInRange;
         }
         return averageDirection.normalized;
     }
@@ -461,7 +460,7 @@ public class SheepController : MonoBehaviour
         }
         if (sheepInRange > 0)
         {
-            averagePosition += ((Vector3)(flockingPosition / sheepInRange));
+            averagePosition += flockingPosition / sheepInRange;
         }
         return new Vector2(averagePosition.x, averagePosition.z).normalized;
     }
@@ -495,7 +494,7 @@ public class SheepController : MonoBehaviour
         }
         if (attractorsInRange > 0)
         {
-            averageDirection += ((Vector3)(flockAttractorPosition / attractorsInRange));
+            averageDirection += flockAttractorPosition / attractorsInRange;
         }
         return new Vector2(averageDirection.x, averageDirection.z);
     }
@@ -592,10 +591,10 @@ public class SheepController : MonoBehaviour
                         Vector3 directionVector = new Vector3(direction.x, 0, -1 * direction.y);
                         Vector3 finalVector = (reflectVector + directionVector) / 2;
                         bounceDir = new Vector2(finalVector.x, finalVector.z);
-                        direction = new Vector2(bounceDir.x, bounceDir.y);
+                        direction = bounceDir;
                     }
                     
-                    reboundDir = new Vector2(direction.x, direction.y);
+                    reboundDir = direction;
                     // The bounce fades over 1 second and the rebound over 3, so the rebound push
                     // outlasts the bounce.
                     bounceDecay.StartCountdown(1, 0);
@@ -603,7 +602,7 @@ public class SheepController : MonoBehaviour
                 }
             }
         }
-        return new Vector2(direction.x, direction.y);
+        return direction;
     }
 
     public void Flatten()

@@ -25,7 +25,7 @@ public class TriggerVolume : MonoBehaviour
         }
         
         // The default triggerCount of -1 means the condition holds even when the volume is empty.
-        if ((count >= triggerCount))
+        if (count >= triggerCount)
         {
             // A finite cooldown that reaches 0 stays at 0, so it broadcasts every frame from then
             // on.
