@@ -19,7 +19,7 @@ public class FallingObject : MonoBehaviour
     public string targetSound = "event:/game/target/red";
 
     /// <summary>
-    /// Filled in Start but not read in the code shown here.
+    /// Filled in Start but never read.
     /// </summary>
     private List<GameManager.State> pausedStates;
 
